@@ -18,11 +18,13 @@ public class LoadingScreen : MonoBehaviour
 	public UIInput email,
 				   password;
 	public GameObject cancelBtn;
+	public string accountsUrl = "https://api.publisher.example/sandbox";
 	
 	
 	void Start()
 	{
 		Screen.showCursor = true;
+		PlayGamesPlatform.Activate();
 		
 		//CHECK LANGUAGE
 		string lang = Crypt.Instance.getPlayerPrefs("LangCode");
@@ -155,7 +157,7 @@ public class LoadingScreen : MonoBehaviour
 		var header = new Hashtable();
 		header["Content-Type"] = "application/json";
 		
-		WWW www = new WWW("https://api.publisher.example/sandbox/accounts/password-reset", System.Text.Encoding.ASCII.GetBytes(json.ToString()), header);
+		WWW www = new WWW(accountsUrl + "/accounts/password-reset", System.Text.Encoding.ASCII.GetBytes(json.ToString()), header);
 		GameObject go = Helper.AlertWithoutButton(Language.Get("Cloud_Forgot", "Interface"), Language.Get("Cloud_Connecting", "Interface"));
 		yield return www;
 		Destroy(go);
@@ -209,7 +211,7 @@ public class LoadingScreen : MonoBehaviour
 		var header = new Hashtable();
 		header["Content-Type"] = "application/json";
 		
-		WWW www = new WWW("https://api.publisher.example/sandbox/accounts", System.Text.Encoding.ASCII.GetBytes(json.ToString()), header);
+		WWW www = new WWW(accountsUrl + "/accounts", System.Text.Encoding.ASCII.GetBytes(json.ToString()), header);
 		yield return www;
 		
 		if(!string.IsNullOrEmpty(www.error))
@@ -243,7 +245,7 @@ public class LoadingScreen : MonoBehaviour
 			JSONObject hawk = new JSONObject();
 			hawk.Add ("hawk", json);
 			
-			HTTP.Request request = new HTTP.Request("GET", "https://api.publisher.example/sandbox/accounts/auth");
+			HTTP.Request request = new HTTP.Request("GET", accountsUrl + "/accounts/auth");
 			request.SetHeader("Authorization", hawk.ToString() );
 			request.Send();
 			while(!request.isDone && request.exception == null){

@@ -8,6 +8,7 @@ public class RedeemCodeScreen : MonoBehaviour
 	public GameObject inputData;
 	public GameObject waitingForServer;
 	public UIInput uiInput;
+	public string redeemUrl = "http://redeem.example/crypt/crypt.php";
 	
 	private string code;
 
@@ -55,7 +56,7 @@ public class RedeemCodeScreen : MonoBehaviour
 		{   
 			WWWForm form = new WWWForm();
 			form.AddField("hash", EncodeClientData.MakeHash(code));
-			WWW www = new WWW("http://redeem.example/crypt/crypt.php", form);
+			WWW www = new WWW(redeemUrl, form);
 			
 			yield return www;
 			

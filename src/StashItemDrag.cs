@@ -90,7 +90,7 @@ public class StashItemDrag : MonoBehaviour {
 		StashItemDrag sis = go.GetComponent<StashItemDrag>();
 		// Dragging from the stash onto an equipment slot.
 		if(sis != null && sis.index < 20 && index >= 20 && sis.item != null && character != null){
-			if(sis.item.itemType == Item.ItemTypes.Equipment){
+			if(sis.item.itemType == ItemType.Equipment){
 				if(sis.item.levelRequirement > character.level){
 					Helper.Alert(Language.Get("Stash_EquipLevel_Title", "Interface"), Language.Get("Stash_EquipLevel", "Interface"));
 				}
