@@ -24,7 +24,11 @@ namespace HTTP
 
 		public Request (string method, string uri) { this.method = method; this.uri = uri; }
 
-		public bool isDone { get { return done; } }
+		Task task;
+		int sentFrame;
+
+		// As with WWW, from the frame after Send the frame waits for the answer (up to the timeout).
+		public bool isDone { get { if (task != null && UnityEngine.Time.frameCount > sentFrame) task.Wait(TimeSpan.FromSeconds(35)); return done; } }
 		public Exception exception { get { return error; } }
 
 		public void SetHeader (string name, string value) { headers[name] = value; }
@@ -32,7 +36,8 @@ namespace HTTP
 		// Sends in the background; any status is a response, a failed connection sets exception.
 		public void Send ()
 		{
-			Task.Run(async () => {
+			sentFrame = UnityEngine.Time.frameCount;
+			task = Task.Run(async () => {
 				try
 				{
 					HttpRequestMessage msg = new HttpRequestMessage(new HttpMethod(method), uri);

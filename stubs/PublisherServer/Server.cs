@@ -36,7 +36,8 @@ namespace PublisherServer
 				while (l.IsListening) {
 					HttpListenerContext ctx;
 					try { ctx = l.GetContext(); } catch (Exception) { break; }
-					ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+					// A request that Stop cuts off is dropped (it must not end the process).
+					ThreadPool.QueueUserWorkItem(_ => { try { Handle(ctx); } catch (Exception) { } });
 				}
 			}) { IsBackground = true }.Start();
 		}

@@ -189,13 +189,18 @@ namespace UnityEngine
 		// With an argument a one-parameter method that takes it comes first; without, one with none.
 		static MethodInfo Find(Type type, string name, bool hasArg, object arg)
 		{
-			MethodInfo none = null, one = null;
+			MethodInfo none = null, one = null, exact = null;
 			foreach (var mi in Methods(type, name)) {
 				var ps = mi.GetParameters();
 				if (ps.Length == 0) none ??= mi;
-				else if (!hasArg || Fits(ps[0].ParameterType, arg)) one ??= mi;
+				else if (!hasArg || Fits(ps[0].ParameterType, arg)) {
+					one ??= mi;
+					if (hasArg && (arg == null || ps[0].ParameterType.IsInstanceOfType(arg))) exact ??= mi;
+				}
 			}
-			return hasArg ? one ?? none : none ?? one;
+			// As the engine: an argument of another type goes to the overload without one (an int
+			// sent to Stash()/Stash(bool) calls Stash()); it is converted only when there is none.
+			return hasArg ? exact ?? none ?? one : none ?? one;
 		}
 		static bool Fits(Type p, object v) => v == null ? !p.IsValueType || Nullable.GetUnderlyingType(p) != null
 			: p.IsInstanceOfType(v) || (p.IsPrimitive && v is IConvertible && v is not string);
