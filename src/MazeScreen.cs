@@ -559,7 +559,7 @@ public class MazeScreen : MonoBehaviour
 	/// <summary>
 	/// Builds the path backwards: each round searches for a visited room adjacent to the last room
 	/// found, until the origin itself is reached. After more than 10 rounds it gives up and returns
-	/// the destination twice.
+	/// the destination alone (a straight line).
 	/// </summary>
 	private List<int> FindPathList(int orig, int dest)
 	{
@@ -592,7 +592,7 @@ public class MazeScreen : MonoBehaviour
 		ret.Add(dest);
 		if (counter > 10)
 		{
-			ret.Add(dest);
+			// Mended: dest was added twice here, so the horse walked a second leg from dest to dest.
 		}
 		else
 		{

@@ -72,7 +72,9 @@ public class MonsterCharacter : Character
 		// a living player.
 		if (sumOfAggro == 0)
 		{
-			return 0;
+			// Fixed: returning 0 here while every living player was under cover skipped the retry
+			// below that ignores cover.
+			return considerUnderCover ? RandomAggro(false) : 0;
 		}
 		
 		if (GameManager.Instance.players.Values.Count == 0)

@@ -74,7 +74,7 @@ public class PlayerStash : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Shows the selected party member's equipment; the slots stay empty for anyone else.
+	/// Shows the selected member's equipment; the slots stay empty when there is none.
 	/// </summary>
 	public void UpdatePlayer() {
 		for (int i = 0; i < equipmentSlots.Count; ++i) {
@@ -97,11 +97,9 @@ public class PlayerStash : MonoBehaviour {
 		}
 	}
 
+	// The party member or the tavern member shown (PlayerOptions resolves both).
 	Character SelectedPlayer() {
-		if (PlayerOptions.Instance == null || !GameManager.Instance.players.ContainsKey(PlayerOptions.Instance.playerSelected)) {
-			return null;
-		}
-		return GameManager.Instance.players[PlayerOptions.Instance.playerSelected];
+		return PlayerOptions.Instance != null ? PlayerOptions.Instance.playerSelectedGO : null;
 	}
 
 	Item ItemAt(int index) {

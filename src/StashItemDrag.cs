@@ -25,7 +25,9 @@ public class StashItemDrag : MonoBehaviour {
 			if(index < 20){
 				return (playerStash.currentStash.Count > index) ? playerStash.currentStash[index] : null;
 			}else{
-				return GameManager.Instance.players[PlayerOptions.Instance.playerSelected].equippedItems[index - 20];
+				// Mended: a tavern member (index 5 and up) is not in players; PlayerOptions resolves both.
+				Character c = PlayerOptions.Instance.playerSelectedGO;
+				return c != null ? c.equippedItems[index - 20] : null;
 			}
 		}
 	}
@@ -84,7 +86,7 @@ public class StashItemDrag : MonoBehaviour {
 		// Equipping is only possible while the main screen is shown; otherwise character stays
 		// null and only trashing can apply.
 		if(PlayerOptions.Instance != null && PlayerOptions.Instance.mainScreen.activeSelf){
-			character = GameManager.Instance.players[PlayerOptions.Instance.playerSelected];
+			character = PlayerOptions.Instance.playerSelectedGO; // mended as in item
 		}
 
 		StashItemDrag sis = go.GetComponent<StashItemDrag>();
