@@ -43,6 +43,11 @@ public class GameManager : MonoBehaviour {
 		Instance = this;
 	}
 
+	// The game opens in the room (the menu): its owned goodies show from the start.
+	void Start () {
+		ShowHideRoomGoodies();
+	}
+
 	/// <summary>
 	/// Setting the place moves the party there: placeGO follows, the visit is recorded and the
 	/// current quest is told about the arrival.
@@ -190,10 +195,12 @@ public class GameManager : MonoBehaviour {
 	public void AddQuestCompleted(string questName) {
 		if (!questsCompleted.Contains(questName)) questsCompleted.Add(questName);
 		if (!questsEverCompleted.Contains(questName)) questsEverCompleted.Add(questName);
+		SaveManager.Instance.SaveQuests();
 	}
 
 	public void RemoveQuestCompleted(string questName) {
 		questsCompleted.Remove(questName);
+		SaveManager.Instance.SaveQuests();
 	}
 
 	public bool IsQuestCompleted(string questName) {
@@ -312,6 +319,8 @@ public class GameManager : MonoBehaviour {
 		SetPlace(currentCampaign.initialPlace);
 		AddPlaceVisited(currentPlace);
 		StartPlaying();
+		// Fix: the slot's new-game-plus offer belonged to the game it replaces; it no longer survives it.
+		Crypt.Instance.deleteKey(currentSavedGame + "gamePlusAvailable");
 		SaveManager.Instance.SaveGame();
 		StartQuest(currentCampaign.initialQuest, true);
 		SaveManager.Instance.SaveQuests();

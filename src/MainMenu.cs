@@ -190,8 +190,9 @@ public class MainMenu : MonoBehaviour
 	
 	void GooglePlayGamesLogin()
 	{
-		Social.localUser.Authenticate(GooglePlayGamesLoginResult);
+		// Opts in before signing in: a sign-in that answers at once must not lose a failure's opt-out.
 		SaveManager.Instance.GooglePlayOptOut = false;
+		Social.localUser.Authenticate(GooglePlayGamesLoginResult);
 	}
 	
 	public static void GooglePlayGamesLoginResult(bool ok)
