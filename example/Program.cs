@@ -48,6 +48,8 @@ public static class Program
 			if (line == "quit") break;
 			try { Do(line); }
 			catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
+			// The game asked to quit (the menu's Exit): the host stops, as a player would close.
+			if (Application.isQuitting) break;
 		}
 		Console.WriteLine("bye");
 		return 0;
@@ -101,14 +103,18 @@ public static class Program
 			break;
 		}
 		case "set": {
-			// set <object> <field> <value>: the inspector's part (e.g. the chair a recruit takes)
+			// set <object> <field> <value>: the inspector's part (e.g. the chair a recruit takes; a
+			// property too, e.g. set slider sliderValue 0.5 as a drag of the slider's thumb)
 			string[] fv = (a2 ?? "").Split(new[] { ' ' }, 2);
 			Component target = null;
 			foreach (Component c in Find(a1).GetComponents<Component>())
-				if (c.GetType().GetField(fv[0]) != null) { target = c; break; }
+				if (c.GetType().GetField(fv[0]) != null || c.GetType().GetProperty(fv[0]) != null) { target = c; break; }
 			if (target == null) throw new Exception(a1 + " has no field " + fv[0]);
 			FieldInfo f = target.GetType().GetField(fv[0]);
-			f.SetValue(target, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, fv[1], true) : Convert.ChangeType(fv[1], f.FieldType, CultureInfo.InvariantCulture));
+			PropertyInfo pi = f == null ? target.GetType().GetProperty(fv[0]) : null;
+			Type ft = f != null ? f.FieldType : pi.PropertyType;
+			object v = ft.IsEnum ? Enum.Parse(ft, fv[1], true) : Convert.ChangeType(fv[1], ft, CultureInfo.InvariantCulture);
+			if (f != null) f.SetValue(target, v); else pi.SetValue(target, v);
 			break;
 		}
 		case "key":
@@ -181,7 +187,7 @@ public static class Program
 			foreach (UIInput i in go.GetComponentsInChildren<UIInput>())
 				body.AppendLine("  " + i.name + " = \"" + i.text + "\"" + (i.selected ? " (selected)" : ""));
 			foreach (StashItemDrag s in go.GetComponentsInChildren<StashItemDrag>())
-				if (s.index >= 0 && (s.index < 20 || PlayerOptions.Instance != null && gm.players.ContainsKey(PlayerOptions.Instance.playerSelected)) && s.item != null)
+				if (s.index >= 0 && (s.index < 20 || PlayerOptions.Instance != null && PlayerOptions.Instance.playerSelectedGO != null) && s.item != null)
 					body.AppendLine("  " + s.name + ": " + s.item.name);
 			List<GameObject> listed = new List<GameObject>();
 			foreach (Component b in go.GetComponentsInChildren<MonoBehaviour>()) {
