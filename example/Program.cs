@@ -24,7 +24,7 @@ public static class Program
 
 	public static int Main (string[] args)
 	{
-		string data = Path.Combine(Path.GetTempPath(), "kopp-example");
+		string data = Path.Combine(Path.GetTempPath(), "game-example");
 		for (int i = 0; i < args.Length; i++) {
 			string next = i + 1 < args.Length ? args[i + 1] : null;
 			if (args[i] == "--data" && next != null) { data = next; i++; }

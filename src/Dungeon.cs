@@ -52,10 +52,11 @@ public class Dungeon : Place
 	}
 
 	/// <summary>
-	/// Forgets every room, the key and the party's position (for a new game).
+	/// Forgets every room but the store rooms it was made with, the key and the party's position
+	/// (for a new game).
 	/// </summary>
 	public virtual void ResetDungeon () {
-		foreach (DungeonRoom r in roomList) r.roomType = 0;
+		foreach (DungeonRoom r in roomList) if (r.roomType != 5) r.roomType = 0;
 		foundKey = false;
 		moves++;
 		prepared = false;

@@ -308,6 +308,11 @@ public class GameManager : MonoBehaviour {
 		gamePlus = 0;
 		campaignDuration = 1;
 		blacksmith = new Blacksmith();
+		foreach (Campaign campaign in GameLibrary.Instance.campaigns) {
+			foreach (Place place in campaign.GetPlaces(DLC_Campaign.Any)) {
+				if (place is Dungeon) ((Dungeon)place).ResetDungeon();
+			}
+		}
 	}
 
 	/// <summary>

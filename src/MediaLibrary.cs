@@ -20,7 +20,6 @@ public class MediaLibrary : MonoBehaviour {
 		Instance = this;
 		if (audioSource == null) audioSource = gameObject.AddComponent<AudioSource>();
 		if (musicSource == null) musicSource = gameObject.AddComponent<AudioSource>();
-		audioSource.volume = PlayerPrefs.GetFloat("audioVolume", 1);
 		musicSource.volume = PlayerPrefs.GetFloat("musicVolume", 1);
 	}
 

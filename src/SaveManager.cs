@@ -154,7 +154,7 @@ public class SaveManager {
 		foreach (string entry in Split(Crypt.getPlayerPrefs(Slot + "characters"), '|')) LoadCharacter(entry.Split(';'));
 
 		string[] quest = Crypt.getPlayerPrefs(Slot + "Quest").Split(';');
-		Quest prefab = game.currentCampaign.Quests.Find(q => q.name == quest[0]);
+		Quest prefab = library.GetQuest(quest[0]);
 		if (prefab != null) {
 			Quest q = game.StartQuest(prefab, false);
 			if (quest.Length > 2) {
@@ -167,10 +167,7 @@ public class SaveManager {
 	void LoadCharacter(string[] f) {
 		if (f.Length < 10) return;
 		GameLibrary library = GameLibrary.Instance;
-		Character type = library.playersTypes.Find(t => t.name == f[0]);
-		CharacterClass cls = library.playersClass.Find(t => t.name == f[1]);
-		if (type == null || cls == null) return;
-		Character c = Game.SpawnPlayer(type, cls, Int(f[7]));
+		Character c = Game.SpawnPlayer(library.GetPlayerByName(f[0]), library.GetClassByName(f[1]), Int(f[7]));
 		c.level = Int(f[2]);
 		c.experience = c.experienceTarget = Int(f[3]);
 		c.skillPoints = Int(f[4]);

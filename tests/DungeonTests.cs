@@ -99,6 +99,16 @@ public class DungeonTests : GameTest
 	}
 
 	[Fact]
+	public void ANewGameForgetsTheRoomsAndTheKeyButKeepsTheStore ()
+	{
+		Dungeon d = Enter<Dungeon>("Crypt");
+		d.GoToRoom(3);
+		gm.CreateNewGame();
+		Assert.False(d.foundKey);
+		Assert.Equal(new[] { 1, 0, 5, 0, 0, 0 }, d.rooms.Select(r => r.roomType));
+	}
+
+	[Fact]
 	public void MazeMapIsScaledClampedFoggedAndScrolls ()
 	{
 		Screen.width = 500;

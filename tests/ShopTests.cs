@@ -222,7 +222,7 @@ public class ShopTests : GameTest
 		GameObject dlc = Panel("Panel-GetDlcCampaign");
 		Do("open Panel-GetDlcCampaign");
 		Assert.True(dlc.GetComponent<GetGoldScreen>().buttons.activeSelf);
-		Do("Panel-GetDlcCampaign BuyDlcCampaign kopp.dlc.other");
+		Do("Panel-GetDlcCampaign BuyDlcCampaign dlc.other");
 		Assert.True(dlc.activeSelf);
 		Do("click BuyHalloween");
 		Assert.False(dlc.activeSelf);

@@ -73,7 +73,7 @@ public class StartTests : GameTest
 		Console.SetOut(o);
 		try { Do("click BeholdSite", "click ParadoxSite", "click FacebookSite", "Panel-MainMenu GameCenterSite", "click PC"); }
 		finally { Console.SetOut(old); }
-		foreach (string s in new[] { "studio.example", "publisher.example/", "KnightsofPenandPaper", "achievements" })
+		foreach (string s in new[] { "studio.example", "publisher.example/", "facebook.com/", "achievements" })
 			Contains(s, o.ToString());
 		True(Application.isQuitting);
 		Do("Panel-MainMenu Close");
