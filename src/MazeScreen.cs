@@ -592,7 +592,7 @@ public class MazeScreen : MonoBehaviour
 		ret.Add(dest);
 		if (counter > 10)
 		{
-			// Mended: dest was added twice here, so the horse walked a second leg from dest to dest.
+			// Gives up: the destination alone, a straight line.
 		}
 		else
 		{

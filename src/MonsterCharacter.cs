@@ -72,8 +72,7 @@ public class MonsterCharacter : Character
 		// a living player.
 		if (sumOfAggro == 0)
 		{
-			// Fixed: returning 0 here while every living player was under cover skipped the retry
-			// below that ignores cover.
+			// Every living player is under cover: pick again ignoring cover.
 			return considerUnderCover ? RandomAggro(false) : 0;
 		}
 		

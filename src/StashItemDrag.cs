@@ -25,7 +25,7 @@ public class StashItemDrag : MonoBehaviour {
 			if(index < 20){
 				return (playerStash.currentStash.Count > index) ? playerStash.currentStash[index] : null;
 			}else{
-				// Mended: a tavern member (index 5 and up) is not in players; PlayerOptions resolves both.
+				// A tavern member (index 5 and up) is not in players; PlayerOptions resolves both.
 				Character c = PlayerOptions.Instance.playerSelectedGO;
 				return c != null ? c.equippedItems[index - 20] : null;
 			}
@@ -86,7 +86,7 @@ public class StashItemDrag : MonoBehaviour {
 		// Equipping is only possible while the main screen is shown; otherwise character stays
 		// null and only trashing can apply.
 		if(PlayerOptions.Instance != null && PlayerOptions.Instance.mainScreen.activeSelf){
-			character = PlayerOptions.Instance.playerSelectedGO; // mended as in item
+			character = PlayerOptions.Instance.playerSelectedGO;
 		}
 
 		StashItemDrag sis = go.GetComponent<StashItemDrag>();
