@@ -145,7 +145,6 @@ public static partial class Scenes
 		redeem.inputData = Build.Go("inputData", redeem.gameObject);
 		redeem.uiInput = Build.Child<UIInput>(redeem.inputData, "code");
 		redeem.uiInput.eventReceiver = redeem.gameObject;
-		redeem.uiInput.functionName = "OnInput";
 		Build.Button(redeem.inputData, "Redeem", redeem.name, "Redeem");
 		Build.Opener(others, "RedeemCode", redeem.gameObject);
 

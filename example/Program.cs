@@ -25,6 +25,8 @@ public static class Program
 	public static int Main (string[] args)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "game-example");
+		// The servers' settings point at this machine: the stand-in server's default port.
+		Scenes.ServerUrl = "http://127.0.0.1:8080";
 		for (int i = 0; i < args.Length; i++) {
 			string next = i + 1 < args.Length ? args[i + 1] : null;
 			if (args[i] == "--data" && next != null) { data = next; i++; }
@@ -92,8 +94,8 @@ public static class Program
 			bool move = d.Length == 2 && float.TryParse(d[0], out dx) & float.TryParse(d[1], out dy);
 			// drag <object> <dx> <dy> drags without a drop (scrolls a map)
 			from.SendMessage("OnDrag", move ? new Vector2(dx, dy) : new Vector2(0, 10), SendMessageOptions.DontRequireReceiver);
-			if (!move) Find(a2).SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
 			from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			if (!move) Find(a2).SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
 			break;
 		}
 		case "type": {

@@ -136,6 +136,8 @@ public class BattleScreen : MonoBehaviour
 		}
 		MasterManager.Instance.battleMode = false;
 		Character.choosingMonster = false;
+		// Cover lasts until the member's next turn in this battle, not into the next one.
+		foreach (Character c in gm.players.Values) c.underCover = false;
 
 		if (victory) {
 			foreach (Character c in gm.players.Values) {

@@ -18,6 +18,8 @@ public class Dungeon : Place
 	public bool foundKey;
 
 	List<DungeonRoom> roomList = new List<DungeonRoom>();
+	// The room types as the first game found them (e.g. a store room), restored for each new game.
+	List<int> madeWith;
 	int index;
 	bool prepared;
 	// Counts the moves; only the last move's room is played.
@@ -25,7 +27,7 @@ public class Dungeon : Place
 
 	public List<DungeonRoom> rooms {
 		get { Prepare(); return roomList; }
-		set { roomList = value; prepared = false; }
+		set { roomList = value; prepared = false; madeWith = null; }
 	}
 
 	public int roomIndex {
@@ -52,11 +54,12 @@ public class Dungeon : Place
 	}
 
 	/// <summary>
-	/// Forgets every room but the store rooms it was made with, the key and the party's position
-	/// (for a new game).
+	/// Forgets what the rooms were found to hold (back to what they were made with), the key and the
+	/// party's position (for a new game).
 	/// </summary>
 	public virtual void ResetDungeon () {
-		foreach (DungeonRoom r in roomList) if (r.roomType != 5) r.roomType = 0;
+		if (madeWith == null) madeWith = roomList.ConvertAll(r => r.roomType);
+		for (int i = 0; i < roomList.Count; i++) roomList[i].roomType = madeWith[i];
 		foundKey = false;
 		moves++;
 		prepared = false;

@@ -5,8 +5,6 @@
 public class MessageChoosePlayer {
 	public int index;
 
-	public int position { get { return index; } }
-
 	public MessageChoosePlayer(int index) {
 		this.index = index;
 		Messenger.Send("choosePlayer", this);

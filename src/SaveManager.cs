@@ -167,7 +167,11 @@ public class SaveManager {
 	void LoadCharacter(string[] f) {
 		if (f.Length < 10) return;
 		GameLibrary library = GameLibrary.Instance;
-		Character c = Game.SpawnPlayer(library.GetPlayerByName(f[0]), library.GetClassByName(f[1]), Int(f[7]));
+		Character type = library.playersTypes.Find(t => t.name == f[0]);
+		CharacterClass cls = library.playersClass.Find(t => t.name == f[1]);
+		// Exact names only: a fallback to another type or class could seat a locked one.
+		if (type == null || cls == null) return;
+		Character c = Game.SpawnPlayer(type, cls, Int(f[7]));
 		c.level = Int(f[2]);
 		c.experience = c.experienceTarget = Int(f[3]);
 		c.skillPoints = Int(f[4]);

@@ -7,7 +7,7 @@ public class UIInput : MonoBehaviour
 	static UIInput current;
 	public UILabel label;
 	public GameObject eventReceiver;
-	public string functionName = "OnSubmit";
+	public string functionName = "OnInput";
 	string mText = "";
 
 	public string text
