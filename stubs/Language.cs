@@ -10,14 +10,11 @@ public static class Language
 	static readonly string[] fileNames = { "English", "Portuguese", "Spanish", "Italian", "German", "French" };
 	static Dictionary<string, string> strings;
 
-	public static LanguageCode CurrentLanguage { get; private set; }
-
 	// A language without a file falls back to English.
 	public static void SwitchLanguage (LanguageCode code)
 	{
 		string path = FilePath(code);
 		if (!File.Exists(path)) { code = LanguageCode.EN; path = FilePath(code); }
-		CurrentLanguage = code;
 		strings = new Dictionary<string, string>();
 		if (!File.Exists(path)) return;
 		// Lines "Sheet.Key=Text"; "\n" in the text is a line break.

@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeInQuad, easeOutQuad, easeInExpo, easeOutExpo, spring }
-	public enum LoopType { none, loop, pingPong }
+	public enum EaseType { linear, easeInExpo, easeOutExpo, spring }
+	public enum LoopType { none, pingPong }
 	enum Kind { Move, MoveBy, Scale, Punch }
 
 	Kind kind;
@@ -105,7 +105,6 @@ public class iTween : MonoBehaviour
 		float t = time > 0f ? elapsed / time : 1f;
 		bool done = false;
 		if (loop == LoopType.none) { if (t >= 1f) { t = 1f; done = true; } }
-		else if (loop == LoopType.loop) t -= (float)Math.Floor(t);
 		else { t %= 2f; if (t > 1f) t = 2f - t; }
 		Apply(t);
 		if (done) { stopped = true; Destroy(this); }
@@ -130,8 +129,6 @@ public class iTween : MonoBehaviour
 	{
 		switch (ease)
 		{
-			case EaseType.easeInQuad: return t * t;
-			case EaseType.easeOutQuad: return t * (2f - t);
 			case EaseType.easeInExpo: return t <= 0f ? 0f : (float)Math.Pow(2, 10 * (t - 1));
 			case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
 			case EaseType.spring: return (float)((Math.Sin(t * Math.PI * (0.2 + 2.5 * t * t * t)) * Math.Pow(1 - t, 2.2) + t) * (1 + 1.2 * (1 - t)));

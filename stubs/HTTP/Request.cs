@@ -8,7 +8,6 @@ namespace HTTP
 {
 	public class Response
 	{
-		public int status;
 		public string Text;
 	}
 
@@ -46,7 +45,7 @@ namespace HTTP
 						if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null)
 							msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 					HttpResponseMessage r = await client.SendAsync(msg);
-					response = new Response { status = (int)r.StatusCode, Text = await r.Content.ReadAsStringAsync() };
+					response = new Response { Text = await r.Content.ReadAsStringAsync() };
 					done = true;
 				}
 				catch (Exception e) { error = e; }

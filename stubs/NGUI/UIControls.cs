@@ -5,7 +5,6 @@ using UnityEngine;
 public class UIInput : MonoBehaviour
 {
 	static UIInput current;
-	public UILabel label;
 	public GameObject eventReceiver;
 	public string functionName = "OnInput";
 	string mText = "";
@@ -13,7 +12,7 @@ public class UIInput : MonoBehaviour
 	public string text
 	{
 		get { return mText; }
-		set { mText = value ?? ""; if (label != null) label.text = mText; }
+		set { mText = value ?? ""; }
 	}
 
 	// One input is selected at a time: selecting one deselects the other.
@@ -32,8 +31,6 @@ public class UIInput : MonoBehaviour
 
 public class UISlider : MonoBehaviour
 {
-	public Transform foreground;
-	public float fullWidth = 100f;
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
 	float mValue = 1f;
@@ -52,13 +49,8 @@ public class UISlider : MonoBehaviour
 		}
 	}
 
-	// The bar's foreground is stretched to the value.
-	public void ForceUpdate ()
-	{
-		if (foreground == null) return;
-		Vector3 s = foreground.localScale;
-		foreground.localScale = new Vector3(fullWidth * mValue, s.y, s.z);
-	}
+	// Nothing is drawn, so there is no bar to redraw.
+	public void ForceUpdate () { }
 }
 
 public class UIPanel : MonoBehaviour

@@ -3,19 +3,16 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once, PingPong }
 	public Style style = Style.Once;
 	public float duration = 1f;
 	public float delay;
 	float mTime;
 
-	public float factor { get; private set; }
-
 	// Back to the start: the tween plays again from its first value.
 	public void Reset ()
 	{
 		mTime = -delay;
-		factor = 0f;
 		enabled = true;
 		Sample(0f);
 	}
@@ -25,10 +22,8 @@ public abstract class UITweener : MonoBehaviour
 		mTime += Time.deltaTime;
 		if (mTime < 0f) return;
 		float t = duration > 0f ? mTime / duration : 1f;
-		if (style == Style.Once) { factor = Mathf.Clamp01(t); if (t >= 1f) enabled = false; }
-		else if (style == Style.Loop) factor = t - Mathf.FloorToInt(t);
-		else { float p = t % 2f; factor = p <= 1f ? p : 2f - p; }
-		Sample(factor);
+		if (style == Style.Once) { if (t >= 1f) enabled = false; Sample(Mathf.Clamp01(t)); }
+		else { float p = t % 2f; Sample(p <= 1f ? p : 2f - p); }
 	}
 
 	protected abstract void Sample (float f);

@@ -11,7 +11,6 @@ public class UIWidget : MonoBehaviour
 	Color mColor = Color.white;
 	Pivot mPivot = Pivot.Center;
 	Material mMat;
-	public bool changed = true;
 
 	public Color color { get { return mColor; } set { mColor = value; MarkAsChanged(); } }
 	public Pivot pivot { get { return mPivot; } set { mPivot = value; MarkAsChanged(); } }
@@ -25,7 +24,8 @@ public class UIWidget : MonoBehaviour
 		set { mMat = value; }
 	}
 
-	public virtual void MarkAsChanged () { changed = true; }
+	// Nothing is drawn, so nothing to redraw.
+	public virtual void MarkAsChanged () { }
 
 	// Rounds the scale to whole pixels.
 	public virtual void MakePixelPerfect ()

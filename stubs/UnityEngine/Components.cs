@@ -18,7 +18,6 @@ namespace UnityEngine
 		public Texture2D() : this(1, 1) { }
 		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
 		public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-		public Color GetPixel(int x, int y) => pixels[y * width + x];
 		// Nothing to upload: there is no graphics card.
 		public void Apply() { }
 	}
@@ -59,16 +58,12 @@ namespace UnityEngine
 		public string clipName;
 		public float volume = 1, pitch = 1;
 		public bool loop;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; Console.WriteLine("Audio: " + clipName); }
-		public void Stop() => isPlaying = false;
+		public void Play() => Console.WriteLine("Audio: " + clipName);
+		public void Stop() { }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public bool enableEmission { get; set; } = true;
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
 	}
 }

@@ -13,7 +13,7 @@ namespace UnityEngine
 		// Exceptions thrown by scripts: printed, and the frame goes on, as in the engine.
 		public static readonly List<Exception> Errors = new();
 
-		internal class Invocation { internal MonoBehaviour owner; internal string name; internal double at; internal float repeat; }
+		internal class Invocation { internal MonoBehaviour owner; internal string name; internal double at; }
 
 		static readonly List<(string name, Action build)> scenes = new();
 		internal static readonly List<GameObject> objects = new();
@@ -44,7 +44,6 @@ namespace UnityEngine
 		{
 			foreach (var g in objects.Where(o => o.transform.parent == null).ToList()) Kill(g);
 			levelStart = time;
-			Application.loadedLevel = index;
 			Application.loadedLevelName = scenes[index].name;
 			building = true;
 			try { scenes[index].build(); } finally { building = false; }
@@ -61,7 +60,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		// One frame: Start, Update, FixedUpdate, coroutines, LateUpdate, Invoke timers, time, then
+		// One frame: Start, Update, FixedUpdate, coroutines, Invoke timers, time, then
 		// destroyed objects removed and a pending level loaded.
 		public static void Step()
 		{
@@ -77,13 +76,11 @@ namespace UnityEngine
 			foreach (var m in running) if (m._live) Message(m, "FixedUpdate", false, null);
 			foreach (var co in routines.ToArray()) if (!co.done && co.Ready) co.Advance();
 			routines.RemoveAll(c => c.done);
-			foreach (var m in running) if (m._live) Message(m, "LateUpdate", false, null);
 			foreach (var inv in invokes.ToArray()) {
-				if (time + 1e-5 < inv.at || !invokes.Contains(inv)) continue;
-				if (inv.repeat > 0) inv.at += inv.repeat; else invokes.Remove(inv);
+				if (time + 1e-5 < inv.at || !invokes.Remove(inv)) continue;
 				Message(inv.owner, inv.name, false, null);
 			}
-			time += 0.02 * Time.timeScale;
+			time += FrameTime;
 			for (int pass = 0; pass < 10 && doomed.Count > 0; pass++) {
 				var d = doomed.ToArray();
 				doomed.Clear();
@@ -105,10 +102,8 @@ namespace UnityEngine
 			objects.Clear(); scenes.Clear(); doomed.Clear(); routines.Clear(); invokes.Clear(); Errors.Clear();
 			Resources.cache.Clear();
 			building = false; pendingLevel = -1; frame = 0; time = levelStart = 0;
-			Time.timeScale = 1;
 			Input.Clear();
 			Application.isQuitting = false;
-			Application.loadedLevel = -1;
 			Application.loadedLevelName = null;
 			Social.Active = null;
 		}

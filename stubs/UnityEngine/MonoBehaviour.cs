@@ -18,13 +18,10 @@ namespace UnityEngine
 		// _awoken: Awake called; _live: OnEnable called and OnDisable not since; _started: Start called.
 		internal bool _awoken, _started, _live;
 
-		public static void print(object message) => Debug.Log(message);
-
 		// Runs the routine at once up to its first yield; refused while the object is inactive.
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			string n = routine.GetType().Name;
-			var co = new Coroutine { owner = this, routine = routine, name = n.StartsWith("<") ? n.Substring(1, n.IndexOf('>') - 1) : n };
+			var co = new Coroutine { owner = this, routine = routine };
 			if (gameObject == null || !gameObject.activeInHierarchy) {
 				Debug.LogWarning("Coroutine couldn't be started because " + name + " is inactive");
 				co.done = true;
@@ -34,15 +31,11 @@ namespace UnityEngine
 			co.Advance();
 			return co;
 		}
-		public void StopCoroutine(string methodName) { foreach (var c in Engine.routines) if (c.owner == this && c.name == methodName) c.done = true; }
 		public void StopAllCoroutines() { foreach (var c in Engine.routines) if (c.owner == this) c.done = true; }
 
-		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-			Engine.invokes.Add(new Engine.Invocation { owner = this, name = methodName, at = Engine.time + time, repeat = repeatRate });
+		public void Invoke(string methodName, float time) =>
+			Engine.invokes.Add(new Engine.Invocation { owner = this, name = methodName, at = Engine.time + time });
 		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
-		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.name == methodName);
-		public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.name == methodName);
 	}
 
 	public class YieldInstruction { }
@@ -58,7 +51,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string name;
 		internal bool done;
 		internal object wait;
 		internal int frame;
@@ -89,12 +81,4 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	// AddComponent adds the required component first when it is missing.
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public readonly Type type;
-		public RequireComponent(Type requiredComponent) { type = requiredComponent; }
-	}
 }

@@ -19,10 +19,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time => (float)Engine.time;
-		public static float timeScale { get; set; } = 1;
-		public static float deltaTime => Engine.FrameTime * timeScale;
-		public static float fixedDeltaTime => Engine.FrameTime;
+		public static float deltaTime => Engine.FrameTime;
 		public static float timeSinceLevelLoad => (float)(Engine.time - Engine.levelStart);
 		public static int frameCount => Engine.frame;
 	}
@@ -51,7 +48,6 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) => pressed.Add(key);
 		public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-		public static bool GetKey(KeyCode key) => down.Contains(key);
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
 		internal static void BeginFrame() { down.UnionWith(pressed); pressed.Clear(); }
 		internal static void EndFrame() => down.Clear();
@@ -66,7 +62,6 @@ namespace UnityEngine
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
 		// Set by Quit; the host reads it and stops.
 		public static bool isQuitting { get; set; }
-		public static int loadedLevel { get; internal set; } = -1;
 		public static string loadedLevelName { get; internal set; }
 
 		// Done at the end of the current frame.
@@ -109,15 +104,12 @@ namespace UnityEngine
 			}
 		}
 
-		public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 		public static float GetFloat(string key, float defaultValue = 0) => Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value);
 		public static bool HasKey(string key) => Data.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-		public static void DeleteAll() { Data.Clear(); Save(); }
 		static void Set(string key, object value) { Data[key] = value; Save(); }
 		public static void Save()
 		{
@@ -134,7 +126,6 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Object> cache = new();
 
 		public static Object Load(string path) => Load(path, typeof(GameObject));
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Type t = systemTypeInstance == typeof(Object) ? typeof(GameObject) : systemTypeInstance;

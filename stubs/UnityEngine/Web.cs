@@ -27,8 +27,6 @@ namespace UnityEngine
 		public bool isDone { get; private set; }
 		public string error { get; private set; }
 		public string text { get; private set; } = "";
-		public byte[] bytes { get; private set; } = new byte[0];
-		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, new Hashtable { { "Content-Type", "application/x-www-form-urlencoded" } }) { }
@@ -50,10 +48,7 @@ namespace UnityEngine
 		{
 			try {
 				using (var res = await client.SendAsync(req)) {
-					bytes = await res.Content.ReadAsByteArrayAsync();
-					text = System.Text.Encoding.UTF8.GetString(bytes);
-					foreach (var h in res.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					foreach (var h in res.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					text = System.Text.Encoding.UTF8.GetString(await res.Content.ReadAsByteArrayAsync());
 					if (!res.IsSuccessStatusCode) error = (int)res.StatusCode + " " + res.ReasonPhrase;
 				}
 			} catch (Exception e) {
