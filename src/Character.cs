@@ -281,14 +281,14 @@ public class Character : MonoBehaviour
 	{
 		equippedItems[slot] = item;
 		GameManager.Instance.RemoveItemFromStash(item);
-		SaveEquipment();
+		SaveManager.Instance.SaveCharacters();
 	}
 
 	public void Unequip (Item item, int slot)
 	{
 		equippedItems[slot] = null;
 		GameManager.Instance.AddItemToStash(item);
-		SaveEquipment();
+		SaveManager.Instance.SaveCharacters();
 	}
 
 	public void MoveEquipment (int fromSlot, int toSlot)
@@ -296,12 +296,6 @@ public class Character : MonoBehaviour
 		Item moved = equippedItems[fromSlot];
 		equippedItems[fromSlot] = equippedItems[toSlot];
 		equippedItems[toSlot] = moved;
-		SaveEquipment();
-	}
-
-	void SaveEquipment ()
-	{
-		SaveManager.Instance.SaveItems();
 		SaveManager.Instance.SaveCharacters();
 	}
 

@@ -66,11 +66,6 @@ public class Crypt
 		SaveLocalFile();
 	}
 
-	public void setPlayerPrefs(string key, int value)
-	{
-		setPlayerPrefs(key, value.ToString());
-	}
-
 	public void deleteKey(string key)
 	{
 		if(Values.Remove(key))

@@ -57,7 +57,7 @@ public class GameManager : MonoBehaviour {
 		set {
 			SetPlace(value);
 			AddPlaceVisited(currentPlace);
-			if (!menuScreen) SaveManager.Instance.SaveGameStats();
+			SaveManager.Instance.SaveGameStats();
 			if (currentQuest != null) currentQuest.ArrivingAt(currentPlace);
 		}
 	}
@@ -111,27 +111,16 @@ public class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// With bonus the party's equipped extraGold modifiers raise the amount (0.1 gives 10% more).
+	/// With bonus the party's extraGold modifiers (Character.ItemStat) raise the amount (0.1 gives 10% more).
 	/// </summary>
 	public void GainGold(int amount, bool bonus) {
 		if (bonus) {
 			float extra = 0;
-			foreach (ItemModifier m in PartyModifiers()) extra += m.extraGold;
+			foreach (Character c in players.Values) extra += c.ItemStat(m => m.extraGold);
 			amount = Mathf.RoundToInt(amount * (1f + extra));
 		}
 		gold += Mathf.Max(amount, 0);
 		SaveManager.Instance.SaveGold();
-	}
-
-	public List<ItemModifier> PartyModifiers() {
-		List<ItemModifier> list = new List<ItemModifier>();
-		foreach (Character c in players.Values) {
-			if (c.equippedItems == null) continue;
-			foreach (Item item in c.equippedItems) {
-				if (item != null) list.AddRange(item.GetComponents<ItemModifier>());
-			}
-		}
-		return list;
 	}
 
 	/// <summary>
@@ -336,7 +325,6 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public void StartPlaying() {
 		menuScreen = false;
-		Crypt.Instance.setPlayerPrefs("LastPlayedGame", currentSavedGame);
 		if (ScreenHelper.Instance == null) return;
 		try {
 			GameObject menu = ScreenHelper.Instance.GetScreen("Panel-MainMenu");

@@ -66,12 +66,12 @@ public static class Helper {
 	}
 
 	/// <summary>
-	/// The dice bonus: the party's lucky points from the modifiers of equipped items.
+	/// The dice bonus: the party's lucky points (Character.ItemStat: equipped items and passive skills).
 	/// </summary>
 	public static int SPBonus() {
-		int lucky = 0;
-		foreach (ItemModifier m in GameManager.Instance.PartyModifiers()) lucky += m.lucky;
-		return lucky;
+		float lucky = 0;
+		foreach (Character c in GameManager.Instance.players.Values) lucky += c.ItemStat(m => m.lucky);
+		return Mathf.RoundToInt(lucky);
 	}
 
 	/// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Reflection;
 
 /// <summary>
 /// An item prefab; its stats are the ItemModifier components on the same object.
@@ -26,22 +25,13 @@ public class Item : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The Items sheet's text; without one, the non-zero stats of the modifiers, one a line.
+	/// The Items sheet's text; empty without one.
 	/// </summary>
 	public string Description {
 		get {
 			string key = "Item_Description_" + name;
 			string s = Language.Get(key, "Items");
-			if (s != key) return s;
-			s = string.Empty;
-			foreach (ItemModifier m in GetComponents<ItemModifier>()) {
-				foreach (FieldInfo f in typeof(ItemModifier).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
-					if (f.FieldType != typeof(float) && f.FieldType != typeof(int)) continue;
-					float v = System.Convert.ToSingle(f.GetValue(m));
-					if (v != 0) s += (s.Length > 0 ? "\n" : string.Empty) + f.Name + (v > 0 ? " +" : " ") + v;
-				}
-			}
-			return s;
+			return s == key ? string.Empty : s;
 		}
 	}
 }

@@ -61,8 +61,6 @@ public class MapScreen : MonoBehaviour {
 		GameManager.Instance.campaignDuration += travelDays;
 		gameObject.SetActiveRecursively(false);
 		GameManager.Instance.place = (p.actuallyMoveTo != null ? p.actuallyMoveTo : p).name;
-		SaveManager.Instance.SaveGold();
-		SaveManager.Instance.SaveGameStats();
 	}
 
 	void Close() {

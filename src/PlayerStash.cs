@@ -56,7 +56,6 @@ public class PlayerStash : MonoBehaviour {
 			ScreenHelper.Instance.GetScreen("Panel-PlayerSheet").SendMessage("UpdateStats", 0, SendMessageOptions.DontRequireReceiver);
 		} else if (GameManager.Instance.itemStash.ContainsKey(item)) {
 			GameManager.Instance.RemoveItemFromStash(item);
-			SaveManager.Instance.SaveItems();
 		}
 	}
 

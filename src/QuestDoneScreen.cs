@@ -45,7 +45,6 @@ public class QuestDoneScreen : MonoBehaviour {
 		}
 		GameManager.Instance.GainGold(coins, true);
 		SaveManager.Instance.SaveCharacters();
-		SaveManager.Instance.SaveGold();
 
 		// The delivered quest is over: it stops being the current one.
 		Quest quest = GameManager.Instance.currentQuest;
