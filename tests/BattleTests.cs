@@ -77,6 +77,21 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void CoverEndsWithTheBattle ()
+	{
+		Party("Warrior", "Cleric");
+		MonsterCharacter rat = Fight("MonsterRat");
+		rat.hp = rat.hpTarget = 1;
+		MenuOpen();
+		Character covered = gm.players[Panel("Panel-PlayerBattle").GetComponent<PlayerBattleScreen>().playerIndex];
+		Do("Panel-PlayerBattle Cover");
+		MenuOpen();
+		Do("Panel-PlayerBattle Attack", "click MonsterSlot-0/MonsterRat", "wait 1");
+		Assert.False(Panel("Panel-Battle").activeSelf);
+		Assert.False(covered.underCover);
+	}
+
+	[Fact]
 	public void BattleMenuDimsUnusableButtonsAndAttacksTheChosenMonster ()
 	{
 		Character boy = Party("Warrior")[0];
