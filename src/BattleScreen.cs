@@ -71,7 +71,8 @@ public class BattleScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The current quest's monster when it is hunted here, else the place's monsters: one to as many
+	/// The current quest's monster when it is hunted here (in a dungeon only its boss lair brings
+	/// it, as the encounter), else the place's monsters: one to as many
 	/// as living members (at most the slots), each picked at random.
 	/// </summary>
 	void Spawn ()
@@ -90,7 +91,7 @@ public class BattleScreen : MonoBehaviour
 		if (chosen.Count == 0) {
 			Quest quest = gm.currentQuest;
 			List<Character> pool = gm.placeGO.GetMonsters();
-			if (quest != null && quest.questState == QuestState.Started && quest.hasMonster && quest.wherePlaceName == gm.place) {
+			if (quest != null && quest.questState == QuestState.Started && quest.hasMonster && quest.wherePlaceName == gm.place && !(gm.placeGO is Dungeon)) {
 				pool = new List<Character> { quest.monster };
 			}
 			int count = Mathf.Min(gm.monsterSlots.Count, Random.Range(1, Mathf.Max(gm.PlayersAlive(), 1) + 1));
@@ -159,6 +160,12 @@ public class BattleScreen : MonoBehaviour
 		if (victory || fled) {
 			MediaLibrary.Instance.PlayMusicFromPlace(true);
 		} else {
+			// A wiped party fails the quest that hunts its monster or item here.
+			Quest quest = gm.currentQuest;
+			if (quest != null && quest.questState == QuestState.Started && (quest.hasMonster || quest.hasItem) && quest.wherePlaceName == gm.place) {
+				quest.questState = QuestState.Failed;
+				SaveManager.Instance.SaveQuests();
+			}
 			// The defeat banner puts the place's music back when it closes.
 			ScreenHelper.Instance.GetScreen("Panel-Defeat").SetActiveRecursively(true);
 			ScreenHelper.Instance.GetScreen("Panel-GameOver").SetActiveRecursively(true);

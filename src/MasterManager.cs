@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// The game master at the table: the input lock, the battle flag and the master's own actions.
@@ -25,6 +26,23 @@ public class MasterManager : MonoBehaviour {
 
 	public void AnimateMasterSprite(bool animate) {
 		if (masterAnimation != null) masterAnimation.enabled = animate;
+	}
+
+	/// <summary>
+	/// A click on the master shows the current quest; without one, the first quest the place offers
+	/// becomes the current quest and starts.
+	/// </summary>
+	void OnClick() {
+		GameManager gm = GameManager.Instance;
+		if (!isAvailable || gm.menuScreen) return;
+		if (gm.currentQuest != null) {
+			ScreenHelper.Instance.GetScreen("Panel-Quest").SetActiveRecursively(true);
+			return;
+		}
+		List<Quest> offered = gm.placeGO.GetQuests();
+		if (offered.Count == 0) return;
+		gm.StartQuest(offered[0], true);
+		SaveManager.Instance.SaveQuests();
 	}
 
 	/// <summary>

@@ -24,6 +24,7 @@ public class Maze : Dungeon
 	public override void ResetDungeon () {
 		base.ResetDungeon();
 		visited.Clear();
+		ScreenHelper.Instance.GetScreen("Panel-Maze").GetComponent<MazeScreen>().ClearMazeInformations();
 	}
 
 	/// <summary>

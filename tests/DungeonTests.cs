@@ -109,6 +109,24 @@ public class DungeonTests : GameTest
 	}
 
 	[Fact]
+	public void ANewGameClearsTheMazeFogAndRandomRoomsFightThePlaceMonsters ()
+	{
+		Enter<Maze>("Labyrinth");
+		Do("open Panel-Maze", "key Escape");
+		MazeScreen s = Panel("Panel-Maze").GetComponent<MazeScreen>();
+		Assert.NotNull(s.fogOfWarList);
+		gm.CreateNewGame();
+		Assert.Null(s.fogOfWarList);
+		gm.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.GetClassByName("Warrior"), 0);
+		gm.place = "Crypt";
+		gm.StartQuest(gm.currentCampaign.Quests.Find(q => q.name == "Quest-RatKing"), false).questState = QuestState.Started;
+		Random.seed = 9; // a monster room
+		((Dungeon)gm.placeGO).GoToRoom(1);
+		Do("wait 2.5");
+		Assert.Contains(gm.monsters[0].name, new[] { "MonsterRat", "MonsterSkeleton" });
+	}
+
+	[Fact]
 	public void MazeMapIsScaledClampedFoggedAndScrolls ()
 	{
 		Screen.width = 500;

@@ -84,6 +84,31 @@ public class QuestTests : GameTest
 	}
 
 	[Fact]
+	public void MasterGivesThePlaceQuestAndAWipedQuestBattleFailsIt ()
+	{
+		NewGame();
+		gm.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.playersClass[0], 0);
+		Do("click travelBtn", "Panel-Map Travel 0", "click abandonBtn", "click Yes", "click Master");
+		Assert.Equal("Quest-Rats", gm.currentQuest.name); // the campaign's quest first
+		Do("click abandonBtn", "click Yes");
+		gm.AddQuestCompleted("Quest-Rats");
+		Do("click Master");
+		Assert.Equal("Quest-Wolves", gm.currentQuest.name);
+		Assert.True(Open("Panel-Quest"));
+		Assert.StartsWith("Quest-Wolves;1;", Crypt.Instance.getPlayerPrefs("0Quest"));
+		gm.players[0].isDead = true;
+		Do("click battleBtn", "wait 1");
+		Assert.True(Open("Panel-GameOver"));
+		Assert.StartsWith("Quest-Wolves;4;", Crypt.Instance.getPlayerPrefs("0Quest"));
+		Do("click Continue", "click Yes", "wait 3", "click Master");
+		Assert.Equal("The quest has failed.", Text);
+		Do("click completedBtn");
+		Assert.Null(gm.currentQuest);
+		Do("click Master"); // the Village's next quest
+		Assert.Equal("Quest-Herbs", gm.currentQuest.name);
+	}
+
+	[Fact]
 	public void SideQuestGivesItsOwnRewardAndRandomItemsByChance ()
 	{
 		Quest q = Start("Quest-Wolves", "Forest", QuestState.Completed);
