@@ -114,6 +114,8 @@ public static partial class Scenes
 
 		PlayerSheet sheet = Screen<PlayerSheet>(ui, "Panel-PlayerSheet", "upgradeSkillButton=UpgradeSkill", "leftArrow=PreviousPlayer", "rightArrow=NextPlayer");
 		sheet.skillsBtns = SkillButtons(sheet);
+		sheet.availableSkillBaloon = Build.Go("availableSkillBaloon", sheet.gameObject);
+		sheet.availableSkillPointsLabel = Build.Child<UILabel>(sheet.availableSkillBaloon, "availableSkillPointsLabel");
 		ResetPlayersScreen reset = Screen<ResetPlayersScreen>(ui, "Panel-ResetPlayers", "skillsBtn=ResetSkills", "removeBtn=RemovePlayer", "cancelBtn=Cancel", "closeBtn=Close");
 
 		PlayerOptions options = Screen<PlayerOptions>(ui, "Panel-PlayerOptions", "Close");
@@ -123,7 +125,6 @@ public static partial class Scenes
 		options.useItemBtn = Build.Button(options.mainScreen, "useItemBtn", options.name, "OpenTab", 2, "Use item").gameObject;
 		Sprite(options.useItemBtn, "Sprite");
 		options.useItemBtn.AddComponent<BoxCollider>();
-		Build.Opener(options.mainScreen, "ResetPlayers", reset.gameObject);
 		options.tabs = Build.List(sheet.gameObject, stash.gameObject, useItem.gameObject);
 
 		NewPlayerScreen recruit = Screen<NewPlayerScreen>(ui, "Panel-NewPlayer", "NextAvailableCharacter", "PreviousAvailableCharacter", "NextAvailableClass", "PreviousAvailableClass", "Close");
@@ -131,6 +132,7 @@ public static partial class Scenes
 		recruit.addButton = Build.Button(recruit.gameObject, "addButton", recruit.name, "AddSelectedPlayer").transform.Find("label").GetComponent<UILabel>();
 		TavernScreen tavern = Screen<TavernScreen>(ui, "Panel-Tavern", "leftArrow=PreviousMember", "rightArrow=NextMember", "Options", "Close");
 		Build.Opener(tavern.gameObject, "Recruit", recruit.gameObject);
+		Build.Opener(tavern.gameObject, "ResetPlayers", reset.gameObject);
 
 		foreach (string name in new[] { "Panel-GetGold", "Panel-GetDlcCampaign" }) {
 			GetGoldScreen gold = Screen<GetGoldScreen>(ui, name, "Close");

@@ -137,8 +137,11 @@ public class BattleScreen : MonoBehaviour
 		}
 		MasterManager.Instance.battleMode = false;
 		Character.choosingMonster = false;
-		// Cover lasts until the member's next turn in this battle, not into the next one.
-		foreach (Character c in gm.players.Values) c.underCover = false;
+		// Cover and buffs last for this battle, not into the next one.
+		foreach (Character c in gm.players.Values) {
+			c.underCover = false;
+			foreach (Buff b in c.buffs.ToArray()) b.Deactivate();
+		}
 
 		if (victory) {
 			foreach (Character c in gm.players.Values) {

@@ -302,7 +302,14 @@ public class Character : MonoBehaviour
 	protected void OnClick ()
 	{
 		if (isPlayer != choosingMonster) {
-			new MessageChoosePlayer(position);
+			if (isPlayer && !Messenger.IsListened("choosePlayer")) {
+				// No screen is choosing: a party member's click opens its options.
+				GameObject options = ScreenHelper.Instance.GetScreen("Panel-PlayerOptions");
+				options.GetComponent<PlayerOptions>().playerSelected = position;
+				options.SetActiveRecursively(true);
+			} else {
+				new MessageChoosePlayer(position);
+			}
 		}
 	}
 

@@ -42,6 +42,7 @@ public class EnchanterScreen : MonoBehaviour
 			enchanterer.GetComponent<UISprite>().enabled=false;
 			background.color = new Color(0.5f,0.5f,0.5f);
 		} else {
+			enchanterer.GetComponent<UISprite>().enabled=true;
 			strangeGuy.SetActiveRecursively(false);
 			background.color = Color.white;
 		}

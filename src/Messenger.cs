@@ -22,6 +22,11 @@ public static class Messenger {
 		if (listeners.TryGetValue(message, out list)) list.Remove(listener);
 	}
 
+	public static bool IsListened(string message) {
+		List<GameObject> list;
+		return listeners.TryGetValue(message, out list) && list.Exists(go => go != null);
+	}
+
 	public static void Send(string message, object msg) {
 		List<GameObject> list;
 		if (!listeners.TryGetValue(message, out list)) return;

@@ -77,18 +77,20 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
-	public void CoverEndsWithTheBattle ()
+	public void CoverAndBuffsEndWithTheBattle ()
 	{
 		Party("Warrior", "Cleric");
 		MonsterCharacter rat = Fight("MonsterRat");
 		rat.hp = rat.hpTarget = 1;
 		MenuOpen();
 		Character covered = gm.players[Panel("Panel-PlayerBattle").GetComponent<PlayerBattleScreen>().playerIndex];
+		NewBuff(9).Activate(covered, null);
 		Do("Panel-PlayerBattle Cover");
 		MenuOpen();
 		Do("Panel-PlayerBattle Attack", "click MonsterSlot-0/MonsterRat", "wait 1");
 		Assert.False(Panel("Panel-Battle").activeSelf);
 		Assert.False(covered.underCover);
+		Assert.Empty(covered.buffs);
 	}
 
 	[Fact]

@@ -156,13 +156,31 @@ public class PartyTests : GameTest
 	}
 
 	[Fact]
+	public void ClickOnASeatedMemberOpensItsOptionsUnlessAScreenIsChoosing ()
+	{
+		Party();
+		Do("click Player-Grandma");
+		Assert.True(On("Panel-PlayerOptions"));
+		Assert.Equal(2, PlayerOptions.Instance.playerSelected);
+		Do("Panel-PlayerOptions Close", "open Panel-Tavern", "click ResetPlayers", "click skillsBtn", "click Player-Boy");
+		Assert.True(On("Panel-Question"));
+		Assert.False(On("Panel-PlayerOptions"));
+		Do("Panel-Question No");
+		G.place = "Forest";
+		Do("open Panel-Battle", "click Player-Hipster");
+		Assert.Equal(4, PlayerOptions.Instance.playerSelected);
+		Assert.True(On("Panel-PlayerOptions"));
+		Assert.False(PlayerOptions.Instance.stashBtn.activeSelf);
+	}
+
+	[Fact]
 	public void ResetReturnsSkillPointsFor150AndRemoveKeepsTwo ()
 	{
 		Party();
 		Character g = P(2);
 		g.skills[0].level = 2; g.skills[3].level = 1;
 		G.GainGold(160, false);
-		Options(0, "click ResetPlayers", "click skillsBtn", "click Player-Grandma", "Panel-Question Yes");
+		Do("open Panel-Tavern", "click ResetPlayers", "click skillsBtn", "click Player-Grandma", "Panel-Question Yes");
 		Assert.Equal(3, g.skillPoints);
 		Assert.Equal(0, g.UsedSkillPoints);
 		Assert.Equal(10, G.gold);
