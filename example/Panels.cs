@@ -148,7 +148,7 @@ public static partial class Scenes
 		redeem.uiInput = Build.Child<UIInput>(redeem.inputData, "code");
 		redeem.uiInput.eventReceiver = redeem.gameObject;
 		Build.Button(redeem.inputData, "Redeem", redeem.name, "Redeem");
-		Build.Opener(others, "RedeemCode", redeem.gameObject);
+		Build.Opener(ui.transform.Find("Panel-GetGold").gameObject, "RedeemCode", redeem.gameObject);
 
 		DungeonScreen dungeon = Screen<DungeonScreen>(ui, "Panel-Dungeon", "Exit", "Close");
 		dungeon.mapIconPrefab = MapIcon();

@@ -59,10 +59,11 @@ namespace GooglePlayGames
 			Debug.Log("Play Games: signed out");
 		}
 
+		// Signed out, a report is refused and nothing is kept.
 		public void ReportProgress (string id, double progress, Action<bool> callback)
 		{
-			this.progress[id] = progress;
-			if (callback != null) callback(true);
+			if (user.authenticated) this.progress[id] = progress;
+			if (callback != null) callback(user.authenticated);
 		}
 
 		public void ShowAchievementsUI () { Debug.Log("Play Games: achievements " + progress.Count); }

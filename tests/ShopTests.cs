@@ -185,6 +185,24 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void MiningAndMapsAchievementsReportTheirStepsOnceSignedIn ()
+	{
+		Party(0);
+		gm.extraMiningChance = 1; // every roll succeeds
+		gm.place = "Forest";
+		Do("wait 2", "Mining Mine 0", "wait 5");
+		var p = GooglePlayGames.PlayGamesPlatform.Instance.progress;
+		Assert.Empty(p); // signed out
+		Social.localUser.Authenticate(MainMenu.GooglePlayGamesLoginResult);
+		double Progress (string id) => p[p.Keys.Single(k => k.EndsWith(id))];
+		Assert.Equal(10, Progress(".mining10"));
+		Assert.Equal(100, Progress(".mining1"));
+		Assert.Equal(100 * 2 / 6.0, Progress(".allmaps"), 3); // the village's and the forest's of six backgrounds
+		for (int i = 1; i < 10; i++) Do("Mining Mine " + i % 6, "wait 5");
+		Assert.Equal(100, Progress(".mining10"));
+	}
+
+	[Fact]
 	public void RollDiceCountsBonusAndCloses ()
 	{
 		NewGame();
