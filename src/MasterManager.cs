@@ -29,12 +29,12 @@ public class MasterManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A click on the master shows the current quest; without one, the first quest the place offers
-	/// becomes the current quest and starts.
+	/// A click on the master (outside a battle) shows the current quest; without one, the first quest
+	/// the place offers becomes the current quest and starts.
 	/// </summary>
 	void OnClick() {
 		GameManager gm = GameManager.Instance;
-		if (!isAvailable || gm.menuScreen) return;
+		if (!isAvailable || battleMode || gm.menuScreen) return;
 		if (gm.currentQuest != null) {
 			ScreenHelper.Instance.GetScreen("Panel-Quest").SetActiveRecursively(true);
 			return;
