@@ -36,7 +36,8 @@ public class MasterManager : MonoBehaviour {
 		GameManager gm = GameManager.Instance;
 		if (!isAvailable || battleMode || gm.menuScreen) return;
 		if (gm.currentQuest != null) {
-			ScreenHelper.Instance.GetScreen("Panel-Quest").SetActiveRecursively(true);
+			GameObject panel = ScreenHelper.Instance.GetScreen("Panel-Quest");
+			if (!panel.activeSelf) panel.SetActiveRecursively(true);
 			return;
 		}
 		List<Quest> offered = gm.placeGO.GetQuests();

@@ -95,6 +95,8 @@ public class QuestTests : GameTest
 		Do("click Master");
 		Assert.Equal("Quest-Wolves", gm.currentQuest.name);
 		Assert.True(Open("Panel-Quest"));
+		Do("click Master");
+		Assert.False(qs.completedBtn.activeSelf); // the open panel keeps its buttons
 		Assert.StartsWith("Quest-Wolves;1;", Crypt.Instance.getPlayerPrefs("0Quest"));
 		gm.players[0].isDead = true;
 		Do("click battleBtn", "wait 1");
