@@ -157,7 +157,7 @@ public class QuestScreen : MonoBehaviour
 			closeBtn.SetActiveRecursively(true);			
 			abandonBtn.SetActiveRecursively(true);
 			travelBtn.SetActiveRecursively(true);
-			GameManager.Instance.AddPlaceVisited(quest.deliveryPlace.name);
+			GameManager.Instance.AddPlaceVisited(quest.where.name);
 		}
 		else if (quest.hasMonster && quest.questState == QuestState.Started)
 		{

@@ -53,6 +53,7 @@ public class QuestTests : GameTest
 		Assert.Contains("Go back to [00CC00]Village", Text);
 		Do("click closeBtn");
 		gm.StartQuest(gm.currentCampaign.Quests[3], true); // the Rat King, in the Crypt
+		Assert.True(gm.IsPlaceVisited("Crypt")); // the place it sends the party to
 		Do("click travelBtn"); // not on the map: straight there
 		Assert.Equal("Crypt", gm.place);
 		Assert.Equal(2, gm.campaignDuration); // one trip, by the map
