@@ -266,5 +266,6 @@ public class AccountTests : GameTest
 	public void UrlEncodeEscapesAllButTheSafeCharacters ()
 	{
 		Assert.Equal("a-Z_0.9~%20%2B%40%2F%3D", HTTP.URL.Encode("a-Z_0.9~ +@/="));
+		Assert.Equal("%C3%A9%E2%82%AC%F0%9F%8E%B2", HTTP.URL.Encode("é€🎲")); // UTF-8 bytes
 	}
 }

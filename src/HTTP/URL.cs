@@ -9,11 +9,11 @@ namespace HTTP
 		static public string Encode(string value) {
 			StringBuilder result = new StringBuilder();
 
-			foreach (char symbol in value) {
-				if (safeChars.IndexOf(symbol) != -1) result.Append(symbol);
+			foreach (byte symbol in Encoding.UTF8.GetBytes(value)) {
+				if (safeChars.IndexOf((char) symbol) != -1) result.Append((char) symbol);
 				else {
-					// Each char is written as its UTF-16 code unit in hex, so a space (32) becomes
-					// %20.
+					// Each UTF-8 byte is written in hex, so a space (32) becomes %20 and é
+					// %C3%A9.
 					result.Append('%' + string.Format("{0:X2}", (int) symbol));
 				}
 			}
