@@ -96,9 +96,6 @@ public class Mining : MonoBehaviour
 		miningSpots[index].GetComponent<GUIButton>().enabled = false;
 		StartCoroutine(Hide(miningSpots[index].GetComponent<UISpriteAnimation>()));
 		
-		// Reseeding with whole seconds since level load makes taps in the same second give the
-		// same roll.
-		UnityEngine.Random.seed = (int)Time.timeSinceLevelLoad;
 		// The base roll is 1 to 20 plus up to 20 times extraMiningChance; with SPBonus added, a
 		// total of 6 or more succeeds.
 		int random = UnityEngine.Random.Range(1, 21);

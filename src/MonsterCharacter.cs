@@ -81,9 +81,6 @@ public class MonsterCharacter : Character
 			return 0;
 		}
 		
-		// Reseeding from whole seconds since level load repeats the same roll for calls within the
-		// same second.
-		Random.seed = (int)Time.timeSinceLevelLoad;
 		int selectedIndex = Random.Range(0, sumOfAggro);
 		
 		int returnIndex = 0;
@@ -138,7 +135,6 @@ public class MonsterCharacter : Character
 		
 		while (attacksCounter > 0)
 		{
-				Random.seed = (int)Time.timeSinceLevelLoad;
 				float rand = Random.Range(0f, 1f);
 				
 				// Skill chance grows 20% per turn since the last skill, reaching certainty at turn

@@ -93,7 +93,6 @@ public class QuestScreen : MonoBehaviour
 				}
 				else
 				{
-					UnityEngine.Random.seed = (int)Time.timeSinceLevelLoad;
 					float rnd = UnityEngine.Random.Range(0.0f, 1.0f);
 
 					DLC_Campaign dlcEnables = GameManager.Instance.GetCurrentPlaceDlcId();

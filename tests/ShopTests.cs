@@ -152,12 +152,13 @@ public class ShopTests : GameTest
 		Assert.All(shown, i => Assert.True(mining.miningSpots[i].activeSelf));
 	}
 
-	// Waits for a second whose roll (Mining reseeds with it) is in lo..hi.
+	// Seeds the random numbers so that the next roll is in lo..hi.
 	int Roll (int lo, int hi)
 	{
-		for (int n = 0; n < 300; n++, Program.RunFor(1)) {
-			UnityEngine.Random.seed = (int)Time.timeSinceLevelLoad;
+		for (int seed = 0; seed < 300; seed++) {
+			UnityEngine.Random.seed = seed;
 			int r = UnityEngine.Random.Range(1, 21);
+			UnityEngine.Random.seed = seed;
 			if (r >= lo && r <= hi) return r;
 		}
 		return -1;
