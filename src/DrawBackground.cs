@@ -57,9 +57,9 @@ public class DrawBackground : MonoBehaviour {
 		Queue<GameObject> fadeSprites = new Queue<GameObject>();
 		
 		Vector3 offset = new Vector3(-384,  325f, 0);
-		// Wide screens use 10 columns of 96 pixel tiles, 69 tiles in all; narrow screens use 5
+		// Wide screens use 10 columns of 96 pixel tiles, 70 tiles in all; narrow screens use 5
 		// columns and 35 tiles.
-		int amount = 69;
+		int amount = 70;
 		if (((float)Screen.width / (float)Screen.height) <= 1.2f) {
 			// screen pequeña
 			offset = new Vector3(-192,  325f, 0);

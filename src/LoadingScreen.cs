@@ -79,7 +79,7 @@ public class LoadingScreen : MonoBehaviour
 		char c;
 		foreach(char cc in input){
 			c = cc;
-			if(char.IsLetterOrDigit(c) || c == '.' || c == '_' || c == '-' || c == '@')
+			if(char.IsLetterOrDigit(c) || c == '.' || c == '_' || c == '-' || c == '+' || c == '@')
 				sb.Append(c);
 		}
 		return sb.ToString();

@@ -590,7 +590,7 @@ public class MazeScreen : MonoBehaviour
 		
 		List<int> ret = new List<int>();
 		ret.Add(dest);
-		if (counter > 10)
+		if (!path.Contains(orig))
 		{
 			// Gives up: the destination alone, a straight line.
 		}

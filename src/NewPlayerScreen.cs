@@ -58,7 +58,6 @@ public class NewPlayerScreen : MonoBehaviour {
 		// The passive skill is always slot 0, so class skills occupy slots 1 and up.
 		skills.Add(character.passiveSkill);
 		skills.AddRange(charClass.skills);
-		SelectSkill(0);		
 		
 		// Assumes exactly five skill buttons and at least five skills (one passive plus four class
 		// skills); fewer skills throws out of range.
@@ -69,6 +68,7 @@ public class NewPlayerScreen : MonoBehaviour {
 			spriteAnimation.GetComponent<UISprite>().spriteName = skills[i].image;
 			spriteAnimation.GetComponent<UISprite>().MakePixelPerfect();
 		}
+		SelectSkill(0);
 		
 		characterLabel.text = character.charName;
 		classLabel.text = charClass.className;

@@ -66,7 +66,8 @@ public class PlayerOptions : MonoBehaviour {
 	}
 	
 	void Update() {
-		// Reopens the current tab if something else deactivated it.
+		// A tab closed by something else (its own Close): OpenTab on the same index clears tabIndex,
+		// so the tab's button opens it again.
 		if (tabIndex != -1 && !tabs[tabIndex].active) {
 			OpenTab(tabIndex);
 		}

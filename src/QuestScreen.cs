@@ -223,6 +223,7 @@ public class QuestScreen : MonoBehaviour
 		{
 			quest.ArrivingAt(GameManager.Instance.place);
 			Close();
+			return;
 		}
 
 		if(GameManager.Instance.currentCampaign.initialQuest.name == quest.name)
