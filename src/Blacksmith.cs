@@ -16,7 +16,7 @@ public class Blacksmith
 	{
 		// Base 30% plus 5% per level plus global and player passive bonuses, capped at 1; e.g.
 		// level 4 with no bonuses gives 0.5.
-		return Mathf.Min(0.3f + level * 0.05f + GameManager.Instance.extraCraftingChance + GameManager.Instance.players[playerIndex].PassiveExtraCraftingChange(), 1f);
+		return Mathf.Min(0.3f + level * 0.05f + GameManager.Instance.extraCraftingChance + GameManager.Instance.players[playerIndex].PassiveExtraCraftingChance(), 1f);
 	}
 
 }

@@ -130,7 +130,7 @@ public class Character : MonoBehaviour
 		return sum;
 	}
 
-	public float PassiveExtraCraftingChange ()
+	public float PassiveExtraCraftingChance ()
 	{
 		float sum = 0;
 		foreach (KeyValuePair<Skill, int> p in Passives()) sum += p.Key.extraCraftingChance * p.Value;

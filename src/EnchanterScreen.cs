@@ -55,9 +55,9 @@ public class EnchanterScreen : MonoBehaviour
 		
 		// Only consumables are checked here; if there are none the screen opens on the equipment
 		// tab instead.
-		bool noWeapons = items.FindAll(obj => obj.itemType == ItemType.Usable).Count == 0;
+		bool noUsables = items.FindAll(obj => obj.itemType == ItemType.Usable).Count == 0;
 		
-		if (noWeapons)
+		if (noUsables)
 		{
 			tab = 1;
 		}

@@ -211,8 +211,8 @@ using System;
 		// Rebuilt on every call; the first match in class order wins when skill names repeat.
 		List<Skill> skills = new List<Skill>();
 		foreach (var cls in playersClass) {
-			foreach (Skill ckill in cls.skills) {
-				skills.Add(ckill);
+			foreach (Skill skill in cls.skills) {
+				skills.Add(skill);
 			}
 		}
 		return skills.Find(obj => obj.name == name);

@@ -22,11 +22,11 @@ public class LoadGameScreen : MonoBehaviour
 		{
 			if (Crypt.Instance.hasKey("SavedGame_"+i))
 			{
-				int number = Crypt.Instance.getPlayerPrefsInt(i+"campaignDuration");
+				int days = Crypt.Instance.getPlayerPrefsInt(i+"campaignDuration");
 				string placeStr = Crypt.Instance.getPlayerPrefs(i+"place");
 				string place = GameLibrary.Instance.GetPlaceFromAllCampaigns(placeStr).placeName;
 				int gamePlus = Crypt.Instance.getPlayerPrefsInt(i+"gamePlus");				
-				labels[i].text = number + (number > 1 ? " days" : " day") + " ";
+				labels[i].text = days + (days > 1 ? " days" : " day") + " ";
 				// Each completed new-game-plus round adds one "+" after the day count.
 				for(int k=0;k< gamePlus;k++)
 				{

@@ -31,7 +31,7 @@ public class Maze : Dungeon
 	/// True while the current quest is to slay this maze's boss here: the quest line then opens
 	/// the boss lair without the key.
 	/// </summary>
-	public bool CheckCurrenQuestLine () {
+	public bool CheckCurrentQuestLine () {
 		Quest q = GameManager.Instance.currentQuest;
 		return q != null && q.questState == QuestState.Started && q.hasMonster && q.wherePlaceName == name
 			&& rooms.Exists(r => IsBoss(r) && r.bossName == q.monster.name);

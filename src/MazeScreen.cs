@@ -25,8 +25,8 @@ public class MazeScreen : MonoBehaviour
 	
 	public List<MazeRoomsHelper> mazes = new List<MazeRoomsHelper>();
 	
-	private int horselx = -1;
-	private int horsely = -1;
+	private int horseCellX = -1;
+	private int horseCellY = -1;
 	
 	private int mapscale = 4;
 	
@@ -100,13 +100,13 @@ public class MazeScreen : MonoBehaviour
 			correction.z = 0;
 			scrollable.transform.localPosition = correction;
 			
-			if (horselx != x || horsely != y)
+			if (horseCellX != x || horseCellY != y)
 			{
 				// A radius of 8 cells is smaller than the 11 used for visited rooms, so a room
 				// already reached reveals more than the road leading to it.
 				UpdateFog(x, y, 8);
-				horselx = x;
-				horsely = y;
+				horseCellX = x;
+				horseCellY = y;
 				fogOfWarTiled.MarkAsChanged();
 			}
 		}
@@ -118,7 +118,7 @@ public class MazeScreen : MonoBehaviour
 	{
 		iconPositions.Clear();
 		isAvailable = true;
-		roomchoseRoom = false;
+		choosingRoom = false;
 		btnClose.gameObject.SetActive(true);
 		btnExit.gameObject.SetActive(true);
 		
@@ -197,19 +197,19 @@ public class MazeScreen : MonoBehaviour
 		
 		for (int i = 0; i < currPlace.rooms.Count; i++)
 		{
-			DungeonRoom itm = currPlace.rooms[i];
+			DungeonRoom room = currPlace.rooms[i];
 			
 			GameObject go = (GameObject)GameObject.Instantiate(mapIconPrefab, Vector3.zero, Quaternion.identity);
 			go.transform.parent = nest;
-			go.transform.localPosition = new Vector3(	topLeft.localPosition.x + itm.positionOnMap.x * mapscale,
-				topLeft.localPosition.y - itm.positionOnMap.y * mapscale,
+			go.transform.localPosition = new Vector3(	topLeft.localPosition.x + room.positionOnMap.x * mapscale,
+				topLeft.localPosition.y - room.positionOnMap.y * mapscale,
 				-1f);
 			go.transform.localScale = Vector3.one;
 			
 			GameObject icon = go.transform.FindChild("icon").gameObject;
 			// Sprite priority is key (once found), then boss, then store (roomType 5), then known
 			// (roomType above 0), then unknown.
-			icon.GetComponent<UISprite>().spriteName = (itm.isKey && currPlace.foundKey) ? "icon-key" : (itm.bossName.Length > 0 ? "icon-boss" : (itm.roomType == 5 ? "icon-store" : (itm.roomType> 0 ? "icon-known" : "icon-unknown")));
+			icon.GetComponent<UISprite>().spriteName = (room.isKey && currPlace.foundKey) ? "icon-key" : (room.bossName.Length > 0 ? "icon-boss" : (room.roomType == 5 ? "icon-store" : (room.roomType> 0 ? "icon-known" : "icon-unknown")));
 			icon.GetComponent<UISprite>().MakePixelPerfect();
 			icon.transform.localScale *= 3f;
 			icon.GetComponent<GUIButton>().target = gameObject.name;
@@ -229,10 +229,10 @@ public class MazeScreen : MonoBehaviour
 		
 		for (int i = 0; i < currPlace.visitedRooms.Count; i++)
 		{
-			DungeonRoom itm = currPlace.rooms[currPlace.visitedRooms[i]];
-			for (int j = 0; j < itm.nearbyRooms.Count; j++)
+			DungeonRoom room = currPlace.rooms[currPlace.visitedRooms[i]];
+			for (int j = 0; j < room.nearbyRooms.Count; j++)
 			{
-				iconPositions[itm.nearbyRooms[j]].SetActive(true);
+				iconPositions[room.nearbyRooms[j]].SetActive(true);
 			}
 		}
 		
@@ -299,45 +299,45 @@ public class MazeScreen : MonoBehaviour
 	/// </summary>
 	private void UpdateFog(int lx, int ly, int cellCount)
 	{
-		int studx = lx + cellCount;
-		int sludx = lx - cellCount;
+		int maxX = lx + cellCount;
+		int minX = lx - cellCount;
 		
-		int study = ly + cellCount;
-		int sludy = ly - cellCount;
+		int maxY = ly + cellCount;
+		int minY = ly - cellCount;
 		
 
-		if (studx > fogOfWarList.GetUpperBound(0))
+		if (maxX > fogOfWarList.GetUpperBound(0))
 		{
-			studx = fogOfWarList.GetUpperBound(0);
+			maxX = fogOfWarList.GetUpperBound(0);
 		}
 
-		if (sludx < 0)
+		if (minX < 0)
 		{
-			sludx = 0;
+			minX = 0;
 		}
 
 
-		if (study > fogOfWarList.GetUpperBound(1))
+		if (maxY > fogOfWarList.GetUpperBound(1))
 		{
-			study = fogOfWarList.GetUpperBound(1);
+			maxY = fogOfWarList.GetUpperBound(1);
 		}
 
-		if (sludy < 0)
+		if (minY < 0)
 		{
-			sludy = 0;
+			minY = 0;
 		}
 				
-		for (int i = sludx; i <= studx; i++)
+		for (int i = minX; i <= maxX; i++)
 		{
-			for (int j = sludy; j <= study; j++)
+			for (int j = minY; j <= maxY; j++)
 			{
-				int ri = Mathf.FloorToInt(
+				int distance = Mathf.FloorToInt(
 				    Mathf.Abs(Mathf.Abs(j) - ly) + Mathf.Abs(Mathf.Abs(i) - lx)
 				    );
 
-				ri = ri - 3;
+				distance = distance - 3;
 							
-				UpdateFogOfWarList(i, j, Mathf.Max(0, ri));
+				UpdateFogOfWarList(i, j, Mathf.Max(0, distance));
 			}
 		}		
 	}
@@ -377,11 +377,11 @@ public class MazeScreen : MonoBehaviour
 	/// Guards against a second tap starting another trip while one is running; Close or an early
 	/// exit clears it.
 	/// </summary>
-	private bool roomchoseRoom = false;
+	private bool choosingRoom = false;
 	
 	private void ChooseRoom(int id)
 	{
-		if (!roomchoseRoom)
+		if (!choosingRoom)
 		{
 			StartCoroutine(ChooseRoomCo(id));
 		}
@@ -389,33 +389,33 @@ public class MazeScreen : MonoBehaviour
 	
 	private IEnumerator ChooseRoomCo(int id)
 	{
-		roomchoseRoom = true;
+		choosingRoom = true;
 		
 		if (!isAvailable)
 		{
-			roomchoseRoom = false;
+			choosingRoom = false;
 			yield break;
 		}
 		
 		if (id == currPlace.roomIndex)
 		{
-			roomchoseRoom = false;
+			choosingRoom = false;
 			yield break;
 		}
 		
-		// Boss rooms need the key unless CheckCurrenQuestLine allows entry.
-		if (currPlace.rooms[id].bossName.Length > 0 && !currPlace.foundKey && !currPlace.CheckCurrenQuestLine())
+		// Boss rooms need the key unless CheckCurrentQuestLine allows entry.
+		if (currPlace.rooms[id].bossName.Length > 0 && !currPlace.foundKey && !currPlace.CheckCurrentQuestLine())
 		{
 			Helper.Alert("Key", "You need to find the key, before entering the boss lair.");
 			
-			roomchoseRoom = false;
+			choosingRoom = false;
 			yield break;
 		}
 		
 		// A roomType 0 room is reachable only if one of its neighbours has roomType above 0.
 		if (currPlace.rooms[id].roomType == 0 && !currPlace.rooms[id].nearbyRooms.Exists((int i) => {return (currPlace.rooms[i].roomType > 0);}))
 		{
-			roomchoseRoom = false;
+			choosingRoom = false;
 			yield break;
 		}
 		
@@ -629,12 +629,12 @@ public class MazeScreen : MonoBehaviour
 					continue;
 				}
 				
-				int prevLenght = path.Count;
+				int prevLength = path.Count;
 				
 				FindPath(currPlace.rooms[originID].nearbyRooms[i], destinationID);
 				
 				//first found path must remain
-				if (prevLenght != path.Count)
+				if (prevLength != path.Count)
 				{
 					break;
 				}
@@ -650,7 +650,7 @@ public class MazeScreen : MonoBehaviour
 	private void Close()
 	{
 		travelling = false;
-		roomchoseRoom = false;
+		choosingRoom = false;
 		gameObject.SetActiveRecursively(false);
 	}
 	

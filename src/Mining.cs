@@ -98,17 +98,17 @@ public class Mining : MonoBehaviour
 		
 		// The base roll is 1 to 20 plus up to 20 times extraMiningChance; with SPBonus added, a
 		// total of 6 or more succeeds.
-		int random = UnityEngine.Random.Range(1, 21);
-		random += Mathf.RoundToInt(20 * GameManager.Instance.extraMiningChance);
+		int roll = UnityEngine.Random.Range(1, 21);
+		roll += Mathf.RoundToInt(20 * GameManager.Instance.extraMiningChance);
 		
-		yield return StartCoroutine(Helper.RollDice(random, 6, Helper.SPBonus()));
+		yield return StartCoroutine(Helper.RollDice(roll, 6, Helper.SPBonus()));
 			
-		random += Helper.SPBonus();
+		roll += Helper.SPBonus();
 		
 		miningSpots[index].GetComponent<GUIButton>().enabled = true;
 		miningSpots[index].SetActiveRecursively(false);
 		
-		if (random >= 6)
+		if (roll >= 6)
 		{
 			KoPPAchievement.report("knightspp.achievement.mining1");
 			KoPPAchievement.report("knightspp.achievement.mining10");

@@ -85,7 +85,7 @@ public class MonsterCharacter : Character
 		
 		int returnIndex = 0;
 		
-		int potCounter = 0;
+		int passedCount = 0;
 		
 		foreach (Character c in GameManager.Instance.players.Values)
 		{
@@ -96,7 +96,7 @@ public class MonsterCharacter : Character
 			{
 				// Skipped players are counted, so the counter reaches the player count only when
 				// no pick was made.
-				potCounter++;
+				passedCount++;
 				continue;
 			}
 			
@@ -107,10 +107,10 @@ public class MonsterCharacter : Character
 				returnIndex = c.position;
 				break;
 			}
-			potCounter++;
+			passedCount++;
 		}
 		
-		if (potCounter == GameManager.Instance.players.Count)
+		if (passedCount == GameManager.Instance.players.Count)
 		{
 			// If every living player is under cover, the pick is retried ignoring cover.
 			return RandomAggro(false);

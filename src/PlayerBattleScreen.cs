@@ -12,7 +12,7 @@ public class PlayerBattleScreen : MonoBehaviour
 	bool haveSkills = true;
 	bool haveMana = true;
 	public UISprite itemBtnSprite;
-	bool haveitems = true;
+	bool haveItems = true;
 		
 	public UISprite attackSprite;
 	
@@ -25,8 +25,8 @@ public class PlayerBattleScreen : MonoBehaviour
 		haveMana = GameManager.Instance.players[playerIndex].skills.Exists(s => s.skillType != SkillType.Passive && s.Level > 0 && GameManager.Instance.players[playerIndex].mp >= s.ManaCost);
 		skillBtnSprite.color = !haveSkills || !haveMana ? new Color(1,1,1,0.5f) : new Color(1,1,1,1);
 		
-		haveitems = GameManager.Instance.NumberOfUsableItems() > 0;
-		itemBtnSprite.color = !haveitems ? new Color(1,1,1,0.5f) : new Color(1,1,1,1);
+		haveItems = GameManager.Instance.NumberOfUsableItems() > 0;
+		itemBtnSprite.color = !haveItems ? new Color(1,1,1,0.5f) : new Color(1,1,1,1);
 		
 		attackSprite.spriteName = GameManager.Instance.players[playerIndex].characterClass.listWeapons[GameManager.Instance.players[playerIndex].weaponIndex].Image;
         attackSprite.MakePixelPerfect();
@@ -52,7 +52,7 @@ public class PlayerBattleScreen : MonoBehaviour
 	}
 	
 	void UseItem() {
-		if (haveitems) {
+		if (haveItems) {
 			GameManager.Instance.players[playerIndex].GetComponent<PlayerCharacter>().StartUseItem();
 			gameObject.SetActiveRecursively(false);
 		}

@@ -84,12 +84,12 @@ public class QuestScreen : MonoBehaviour
 			}
 			else
 			{
-				List<Item> itens = new List<Item>();
+				List<Item> items = new List<Item>();
 
 				if(quest.prizeItem)
 				{
 					GameManager.Instance.AddItemToStash(quest.prizeItem);
-					itens.Add(quest.prizeItem);
+					items.Add(quest.prizeItem);
 				}
 				else
 				{
@@ -99,12 +99,12 @@ public class QuestScreen : MonoBehaviour
 
 					if(rnd < quest.increaseChanceEquip)
 					{
-						itens.Add(GameManager.Instance.RandomPrizeItem(ItemType.Equipment, dlcEnables));					
+						items.Add(GameManager.Instance.RandomPrizeItem(ItemType.Equipment, dlcEnables));					
 					}
 
 					if(rnd < quest.increaseChanceItem)
 					{
-						itens.Add(GameManager.Instance.RandomPrizeItem(ItemType.Usable, dlcEnables));
+						items.Add(GameManager.Instance.RandomPrizeItem(ItemType.Usable, dlcEnables));
 					}
 				}
 
@@ -123,7 +123,7 @@ public class QuestScreen : MonoBehaviour
 					}
 				}
 
-				ScreenHelper.Instance.GetScreen("Panel-QuestDone").GetComponent<QuestDoneScreen>().SetScreen(questExp.ToString(), quest.storyEnd, questGold.ToString(), itens);
+				ScreenHelper.Instance.GetScreen("Panel-QuestDone").GetComponent<QuestDoneScreen>().SetScreen(questExp.ToString(), quest.storyEnd, questGold.ToString(), items);
 				if(quest.teleportWin.Length > 0 && quest.teleportWin != GameManager.Instance.place)
 				{
 					GameManager.Instance.place = quest.teleportWin;

@@ -89,15 +89,15 @@ public class StashItemDrag : MonoBehaviour {
 			character = PlayerOptions.Instance.playerSelectedGO;
 		}
 
-		StashItemDrag sis = go.GetComponent<StashItemDrag>();
+		StashItemDrag dragged = go.GetComponent<StashItemDrag>();
 		// Dragging from the stash onto an equipment slot.
-		if(sis != null && sis.index < 20 && index >= 20 && sis.item != null && character != null){
-			if(sis.item.itemType == ItemType.Equipment){
-				if(sis.item.levelRequirement > character.level){
+		if(dragged != null && dragged.index < 20 && index >= 20 && dragged.item != null && character != null){
+			if(dragged.item.itemType == ItemType.Equipment){
+				if(dragged.item.levelRequirement > character.level){
 					Helper.Alert(Language.Get("Stash_EquipLevel_Title", "Interface"), Language.Get("Stash_EquipLevel", "Interface"));
 				}
 				else if(item == null){
-					character.Equip(sis.item, index - 20);
+					character.Equip(dragged.item, index - 20);
 					
 					playerStash.DeselectItem();
 					
@@ -107,9 +107,9 @@ public class StashItemDrag : MonoBehaviour {
 					// both stash and characters are saved.
 					Item old = character.equippedItems[index - 20];
 					
-					character.equippedItems[index - 20] = sis.item;
+					character.equippedItems[index - 20] = dragged.item;
 					
-					GameManager.Instance.RemoveItemFromStash(sis.item);
+					GameManager.Instance.RemoveItemFromStash(dragged.item);
 					
 					GameManager.Instance.AddItemToStash(old);
 					
@@ -124,24 +124,24 @@ public class StashItemDrag : MonoBehaviour {
 				Helper.Alert(Language.Get("Stash_ErrorOnEquip_Title", "Interface"), Language.Get("Stash_ErrorOnEquip", "Interface"));
 			}
 		}
-		else if(sis != null && sis.index >= 20 && index >= 20 && sis.item != null && character != null){
+		else if(dragged != null && dragged.index >= 20 && index >= 20 && dragged.item != null && character != null){
 			playerStash.DeselectItem();
 			
-			character.MoveEquipment(sis.index - 20, index - 20);
-		}else if(sis != null && sis.index >= 20 && index < 20 && sis.item != null && character != null){
+			character.MoveEquipment(dragged.index - 20, index - 20);
+		}else if(dragged != null && dragged.index >= 20 && index < 20 && dragged.item != null && character != null){
 			// Unequipping needs room unless the item is already a stash key.
-			if(GameManager.Instance.itemStash.Count >= 20 && !GameManager.Instance.itemStash.ContainsKey(sis.item)){
+			if(GameManager.Instance.itemStash.Count >= 20 && !GameManager.Instance.itemStash.ContainsKey(dragged.item)){
 				Helper.Alert(Language.Get("Stash_Full_Title", "Interface"), Language.Get("Stash_Full", "Interface"));
 			}else{
 				playerStash.DeselectItem();
 				
-				character.Unequip(sis.item, sis.index - 20);
+				character.Unequip(dragged.item, dragged.index - 20);
 				
 				ScreenHelper.Instance.GetScreen("Panel-PlayerSheet").SendMessage("UpdateStats", SendMessageOptions.DontRequireReceiver);
 			}
 		//ITEM FROM STASH TO TRASH
-		}else if(sis != null && gameObject.name == "Trash"){
-			playerStash.TrashItem(sis.item);
+		}else if(dragged != null && gameObject.name == "Trash"){
+			playerStash.TrashItem(dragged.item);
 			
 			playerStash.DeselectItem();
 		}
