@@ -51,7 +51,7 @@ public class CampaignComplete : MonoBehaviour {
 		if (timerToClose > 2.35f) {
 			// The key is prefixed with the save slot, so the unlock applies only to this saved
 			// game.
-			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + "gamePlusAvailable", 1.ToString());
+			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + "gamePlusAvailable", "1");
 			MetricsManager.Instance.SendData("Campaign", "End");
 			MetricsManager.Instance.SendData("CampaignDuration", GameManager.Instance.campaignDuration.ToString());
 			// The fast-campaign achievement needs 465 days or fewer; 465 itself still qualifies.

@@ -34,7 +34,7 @@ public class ChatBaloon : MonoBehaviour {
 		
 		// An aspect ratio of 1.2 or less counts as a narrow screen, where side players' balloons
 		// are pinned to the edges so they stay on screen.
-		if (((float)Screen.width / (float)Screen.height) <= 1.2f) {
+		if (((float)Screen.width / Screen.height) <= 1.2f) {
 			// screen pequeña
 			if (playerIndex == 0) {
 				background.GetComponent<UISlicedSprite>().pivot = UIWidget.Pivot.BottomLeft;

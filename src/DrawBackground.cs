@@ -60,7 +60,7 @@ public class DrawBackground : MonoBehaviour {
 		// Wide screens use 10 columns of 96 pixel tiles, 70 tiles in all; narrow screens use 5
 		// columns and 35 tiles.
 		int amount = 70;
-		if (((float)Screen.width / (float)Screen.height) <= 1.2f) {
+		if (((float)Screen.width / Screen.height) <= 1.2f) {
 			// screen pequeña
 			offset = new Vector3(-192,  325f, 0);
 			amount = 35;
@@ -68,7 +68,7 @@ public class DrawBackground : MonoBehaviour {
 		for (int i = 0; i < amount; ++i) {
 			Vector3 position = new Vector3(96 * (i % 10), -96 * Mathf.FloorToInt(i / 10.0f), -6.8f) + offset;
 			
-			if (((float)Screen.width / (float)Screen.height) <= 1.2f) {
+			if (((float)Screen.width / Screen.height) <= 1.2f) {
 				position = new Vector3(96 * (i % 5), -96 * Mathf.FloorToInt(i / 5.0f), -6.8f) + offset;
 			}
 			

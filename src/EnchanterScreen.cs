@@ -72,7 +72,7 @@ public class EnchanterScreen : MonoBehaviour
 		
 		// Aspect ratios above 1.2 count as landscape, where the stash panel stays open beside the
 		// list and its toggle button is hidden.
-		if((float)Screen.width / (float)Screen.height > 1.2f)
+		if((float)Screen.width / Screen.height > 1.2f)
 		{
 			// Layout is only reapplied when the mode flips or on enable, because this runs every
 			// FixedUpdate.
@@ -84,7 +84,7 @@ public class EnchanterScreen : MonoBehaviour
 				Stash(true);
 			}
 		}
-		else if((float)Screen.width / (float)Screen.height <= 1.2f)
+		else if((float)Screen.width / Screen.height <= 1.2f)
 		{
 			if(landscapeMode || start)
 			{

@@ -131,7 +131,7 @@ public class LoadGameScreen : MonoBehaviour
 			//Reset Progress
 			Crypt.Instance.deleteKey(key+"QuestsCompleted");
 			Crypt.Instance.deleteKey(key+"Quest");
-			Crypt.Instance.setPlayerPrefs(key+"InitialQuestNotCompleted","1".ToString());
+			Crypt.Instance.setPlayerPrefs(key+"InitialQuestNotCompleted","1");
 
 			// The upgraded save always restarts at the first campaign's initial place, with quest
 			// progress wiped.

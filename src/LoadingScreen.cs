@@ -76,9 +76,7 @@ public class LoadingScreen : MonoBehaviour
 	string EmailString(string input)
 	{
 		StringBuilder sb = new StringBuilder();
-		char c;
-		foreach(char cc in input){
-			c = cc;
+		foreach(char c in input){
 			if(char.IsLetterOrDigit(c) || c == '.' || c == '_' || c == '-' || c == '+' || c == '@')
 				sb.Append(c);
 		}
@@ -88,10 +86,8 @@ public class LoadingScreen : MonoBehaviour
 	string PasswordString(string input)
 	{
 		StringBuilder sb = new StringBuilder();
-		char c;
-		foreach(char cc in input){
-			c = cc;
-			if(c != '\n' && c != '\t' && c != '\r' && (int)c > 32)
+		foreach(char c in input){
+			if(c != '\n' && c != '\t' && c != '\r' && c > 32)
 				sb.Append(c);
 		}
 		return sb.ToString();
@@ -283,8 +279,7 @@ public class LoadingScreen : MonoBehaviour
 		UTF8Encoding encoder = new UTF8Encoding();
 		SHA256Managed sha256hasher = new SHA256Managed();
 		byte[] hashedDataBytes = sha256hasher.ComputeHash(encoder.GetBytes(inputString));
-		string password = byteArrayToString(hashedDataBytes) + SALT;
-		return password;
+		return byteArrayToString(hashedDataBytes) + SALT;
 		
 	}
 	

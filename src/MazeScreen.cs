@@ -150,7 +150,7 @@ public class MazeScreen : MonoBehaviour
 		
 		// Aspect ratios up to 1.2 get a 320-wide window, wider screens a 640-wide one; wcorrection
 		// subtracts half of that width.
-		if (((float)Screen.width / (float)Screen.height) <= 1.2f)
+		if (((float)Screen.width / Screen.height) <= 1.2f)
 		{
 			int wcorrection =
 				Mathf.RoundToInt(dungeonMap.transform.localScale.x / 2 - 160);
@@ -235,8 +235,6 @@ public class MazeScreen : MonoBehaviour
 				iconPositions[room.nearbyRooms[j]].SetActive(true);
 			}
 		}
-		
-		List<GameObject> choosbles = new List<GameObject>();
 		
 		foundKeyGo.SetActiveRecursively(currPlace.foundKey);
 		

@@ -20,7 +20,7 @@ public class OffsetTiledSprite : MonoBehaviour {
 		if(vertical){
 			offset = new Vector3(0, transform.localScale.y, 0);
 		}else{
-			offset = new Vector3(transform.localScale.x * 1,0,0);
+			offset = new Vector3(transform.localScale.x,0,0);
 		}
 		
 		// The copy sits one tile behind the direction of travel, so the two tiles together cover
@@ -36,8 +36,8 @@ public class OffsetTiledSprite : MonoBehaviour {
 	}
 	
 	IEnumerator UpdateAnimation () {
-		yield return new WaitForSeconds(1f * Mathf.Abs(speed));
-		timer += 1f * Mathf.Abs(speed*speedBoost);
+		yield return new WaitForSeconds(Mathf.Abs(speed));
+		timer += Mathf.Abs(speed*speedBoost);
 		
 		// One cycle is 100 units of timer; at speed 0.03 and boost 1 each step adds 0.03, so a
 		// full tile takes about 3333 steps.

@@ -83,7 +83,7 @@ public class Place : MonoBehaviour
             // by prerequisites count as done: 4 quests with 1 open give 0.75.
             if (quests.Count > 0)
             {
-                return 1f - (float)GetQuests().Count/(float)quests.Count;
+                return 1f - (float)GetQuests().Count/quests.Count;
             }
             else
             {

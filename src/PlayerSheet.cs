@@ -53,11 +53,11 @@ public class PlayerSheet : MonoBehaviour {
 	
 	void FixedUpdate() {
 		// A zero maxHP, maxMP or exp-to-next-level divides to NaN or infinity in the slider.
-		barExperience.sliderValue = (float)charSelected.experience / (float)Helper.ExpToNextLevel(charSelected.level);
+		barExperience.sliderValue = (float)charSelected.experience / Helper.ExpToNextLevel(charSelected.level);
 		barExperience.ForceUpdate();
-		barHealth.sliderValue = (float)charSelected.hp / (float)charSelected.maxHP;
+		barHealth.sliderValue = (float)charSelected.hp / charSelected.maxHP;
 		barHealth.ForceUpdate();
-		barMagic.sliderValue = (float)charSelected.mp / (float)charSelected.maxMP;
+		barMagic.sliderValue = (float)charSelected.mp / charSelected.maxMP;
 		barMagic.ForceUpdate();
 		
 		// A level change while open, for example from battle experience, triggers a full refresh
@@ -101,11 +101,11 @@ public class PlayerSheet : MonoBehaviour {
 		// Names of 24 or more characters are cut to 21 plus "...", staying within 24.
 		nameLabel.text = charName.Length >= 24 ? charName.Substring(0,21) + "..."  : charName;
 		levelLabel.text = "Lv." + charSelected.level;
-		barExperience.sliderValue = (float)charSelected.experience / (float)Helper.ExpToNextLevel(charSelected.level);
+		barExperience.sliderValue = (float)charSelected.experience / Helper.ExpToNextLevel(charSelected.level);
 		barExperience.ForceUpdate();
-		barHealth.sliderValue = (float)charSelected.hp / (float)charSelected.maxHP;
+		barHealth.sliderValue = (float)charSelected.hp / charSelected.maxHP;
 		barHealth.ForceUpdate();
-		barMagic.sliderValue = (float)charSelected.mp / (float)charSelected.maxMP;
+		barMagic.sliderValue = (float)charSelected.mp / charSelected.maxMP;
 		barMagic.ForceUpdate();
 
 		// Shows the damage range attack*(1±DmgRange), each end at least 1. For attack 10 and range

@@ -30,7 +30,7 @@ public class PositionRatioBased : MonoBehaviour {
 		
 		// Clamping at 1.5 means 16:9 screens are never reached; the widest layout is the blend at
 		// ratio 1.5.
-		float currentRatio = Mathf.Clamp((float)Screen.width/(float)Screen.height, 0, maxRatio);
+		float currentRatio = Mathf.Clamp((float)Screen.width/Screen.height, 0, maxRatio);
 		// Below about 1.19 (95% of 5:4) the fixed position is used instead of the blend.
 		if(currentRatio >= ratio_5_4 * 0.95f){
 			// t is 0 at 16:9 and 1 at 5:4; at 1.5 t is about 0.5, halfway between both positions.

@@ -44,8 +44,7 @@ public class RedeemCodeScreen : MonoBehaviour
 	{
 		if(Debug.isDebugBuild)
 		{
-			bool cheat = ParseCheats();
-			if(cheat)
+			if(ParseCheats())
 			{
 				Close();
 				yield break;

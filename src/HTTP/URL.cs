@@ -14,7 +14,7 @@ namespace HTTP
 				else {
 					// Each UTF-8 byte is written in hex, so a space (32) becomes %20 and é
 					// %C3%A9.
-					result.Append('%' + string.Format("{0:X2}", (int) symbol));
+					result.Append('%' + string.Format("{0:X2}", symbol));
 				}
 			}
 
