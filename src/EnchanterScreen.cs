@@ -165,7 +165,7 @@ public class EnchanterScreen : MonoBehaviour
 			if (tab == 0 && i.itemType != ItemType.Usable)
 				continue;
 			
-			if (tab == 1 && i.itemType != default(ItemType))
+			if (tab == 1 && i.itemType != ItemType.Equipment)
 				continue;
 			
 			currentItems.Add(i);

@@ -54,7 +54,7 @@ public class PlayerOptions : MonoBehaviour {
 		stashBtn.SetActiveRecursively(!MasterManager.Instance.battleMode);
 		useItemBtn.SetActiveRecursively(!MasterManager.Instance.battleMode);
 		// Indices 5 and up are tavern members, which carry no level-up notice here.
-		if (playerSelected < 5) {
+		if (playerSelected < Helper.Chairs) {
 			GameManager.Instance.players[playerSelected].levelUpNotice = false;
 		}
 	}

@@ -74,11 +74,11 @@ public class PlayerSheet : MonoBehaviour {
 		}
 		playerSelected = PlayerOptions.Instance.playerSelected;
 		
-		if (playerSelected < 5) {
+		if (playerSelected < Helper.Chairs) {
 			charSelected = GameManager.Instance.players[playerSelected];
 		} else {
 			// Tavern members are indexed from 5 and can't be cycled, so both arrows are hidden.
-			charSelected = GameManager.Instance.tavernPlayers[playerSelected - 5];
+			charSelected = GameManager.Instance.tavernPlayers[playerSelected - Helper.Chairs];
 			rightArrow.SetActiveRecursively(false);
 			leftArrow.SetActiveRecursively(false);
 		}

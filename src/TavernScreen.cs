@@ -62,7 +62,7 @@ public class TavernScreen : MonoBehaviour {
 	void Options() {
 		if (GameManager.Instance.tavernPlayers.Count == 0) return;
 		GameObject options = ScreenHelper.Instance.GetScreen("Panel-PlayerOptions");
-		options.GetComponent<PlayerOptions>().playerSelected = 5 + curr;
+		options.GetComponent<PlayerOptions>().playerSelected = Helper.Chairs + curr;
 		options.SetActiveRecursively(true);
 	}
 
