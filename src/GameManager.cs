@@ -313,7 +313,7 @@ public class GameManager : MonoBehaviour {
 		SetPlace(currentCampaign.initialPlace);
 		AddPlaceVisited(currentPlace);
 		StartPlaying();
-		// Fix: the slot's new-game-plus offer belonged to the game it replaces; it no longer survives it.
+		// The slot's new-game-plus offer belonged to the game this one replaces.
 		Crypt.Instance.deleteKey(currentSavedGame + "gamePlusAvailable");
 		SaveManager.Instance.SaveGame();
 		StartQuest(currentCampaign.initialQuest, true);

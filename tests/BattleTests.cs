@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Battles (issue 7): a new game in the Forest (Quest-Rats started), members seated by the game.
+// Battles: a new game in the Forest (Quest-Rats started), members seated by the game.
 public class BattleTests : GameTest
 {
 	GameManager gm { get { return GameManager.Instance; } }
