@@ -85,10 +85,10 @@ public class MazeScreen : MonoBehaviour
 		if (horse != null)
 		{
 			int x = Mathf.FloorToInt(
-				(horse.transform.localPosition.x - topLeft.localPosition.x) / (16)
+				(horse.transform.localPosition.x - topLeft.localPosition.x) / 16
 				);
 			int y = Mathf.FloorToInt(
-				(horse.transform.localPosition.y - bottomRight.localPosition.y) / (16)
+				(horse.transform.localPosition.y - bottomRight.localPosition.y) / 16
 				);
 			
 			Vector3 roomOnMapPos = new Vector3(	horse.transform.localPosition.x,
@@ -137,11 +137,11 @@ public class MazeScreen : MonoBehaviour
 
 		topLeft.localPosition = new Vector3(-dungeonMap.transform.localScale.x / 2,
 			dungeonMap.transform.localScale.y / 2,
-			-0f);
+			0f);
 
 		bottomRight.localPosition = new Vector3(dungeonMap.transform.localScale.x / 2,
 			-dungeonMap.transform.localScale.y / 2,
-			-0f);
+			0f);
 		
 		// Half the scaled map height minus half the visible height (about 203) is how far the map
 		// may scroll vertically; Mathf.Max(0, ...) below pins a map smaller than the window to the
@@ -268,11 +268,11 @@ public class MazeScreen : MonoBehaviour
 		foreach (int cr in currPlace.visitedRooms)
 		{
 			lx = Mathf.FloorToInt(
-				(iconPositions[cr].transform.localPosition.x - topLeft.localPosition.x) / (16)
+				(iconPositions[cr].transform.localPosition.x - topLeft.localPosition.x) / 16
 				);
 			// The y cell index counts up from the bottom edge, while x counts from the left edge.
 			ly = Mathf.FloorToInt(
-				(iconPositions[cr].transform.localPosition.y - bottomRight.localPosition.y) / (16)
+				(iconPositions[cr].transform.localPosition.y - bottomRight.localPosition.y) / 16
 				);
 			
 			UpdateFog(lx, ly, 11);
